@@ -1,0 +1,11 @@
+namespace GooglePlayGames.BasicApi
+{
+	public class CommonTypesUtil
+	{
+		public static bool StatusIsSuccess(ResponseStatus status)
+		{
+			// Only positive values count as success; zero and negative statuses are failures.
+			return (int)status > 0;
+		}
+	}
+}

@@ -1,0 +1,98 @@
+using System;
+using UnityEngine;
+using Mivevik.Tools.Director;
+using SelmeRel.WordsWithFam;
+using Mivevik.Tools.StateFlagSystem;
+using Mivevik.Tools.Collectibles;
+using SelmeRel.WordsWithFam.Data;
+using TapjoyUnity;
+
+namespace Mivevik.Tools.Director.Types {
+    public class LevelCompleteDirector : GameDirector {
+        public override string DirectorID {
+            get { return "LevelCompleteDirector"; }
+        }
+
+        public override void TransitionToDirector() {
+            // Saved as "world_subworld_index", for example "1_2_5"; empty until the first level is
+            // completed.
+            var lastCompletedLevel = WordWithFamSettings.PLAYERSAVE_LastCompletedLevel;
+            int lastLevelWorld = 0;
+            int lastLevelSubWorld = 0;
+            int lastLevelIndex = 0;
+
+            // Is this the first time the player is beating this level?
+            if (!String.IsNullOrEmpty(lastCompletedLevel)) {
+                var splitStr = lastCompletedLevel.Split('_');
+                if (splitStr != null) {
+                    // Expects three numeric parts; a shorter or non-numeric string throws here.
+                    lastLevelWorld = Convert.ToInt32(splitStr[0]);
+                    lastLevelSubWorld = Convert.ToInt32(splitStr[1]);
+                    lastLevelIndex = Convert.ToInt32(splitStr[2]);
+
+                    // Is this a new world for the player?
+                    if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelWorld < lastLevelWorld) {
+                        Debug.LogWarning("--- Completed a level in a world that was already completed!");
+                        base.TransitionToDirector();
+                        return;
+                    }
+
+                    // Is this a new sub world for the player?
+                    if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelSubWorld ==
+                        lastLevelSubWorld) {
+                        // Is this a level not already completed?
+                        if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelIdx <=
+                            lastLevelIndex) {
+                            Debug.LogWarning(
+                                "--- Completed a level that was already completed!");
+                            base.TransitionToDirector();
+                            return;
+                        }
+                    } else if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelSubWorld <
+                               lastLevelSubWorld) {
+                        Debug.LogWarning(
+                            "--- Completed a level in a sub-world was already completed!");
+                        base.TransitionToDirector();
+                        return;
+                    }
+                }
+            }
+
+            // From here on the level is new progress: the record is updated and the stage moves
+            // forward.
+            lastLevelWorld = WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelWorld;
+            lastLevelSubWorld = WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelSubWorld;
+            lastLevelIndex = WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelIdx;
+            WordWithFamSettings.PLAYERSAVE_CurrentStageIdx++;
+
+            // Uses the saved current world and sub-world, not the finished level's, to find how
+            // many stages remain.
+            WorldData worldd = WordWithFamSettings.SETTINGS_WorldData.Find(s => { return s.WorldIdx == WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx; });
+            SubWorldData subworldd = worldd.SubWorldList.Find(s => { return s.SubWorldIdx == WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx; });
+
+            if (WordWithFamSettings.PLAYERSAVE_CurrentStageIdx >= subworldd.LevelList.Count) {
+                //Report the Tapjoy Subworld Progress Event
+                Tapjoy.TrackEvent("Game Progress", "Completed SubWorld " + WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx.ToString() + " - " + WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx.ToString(), 1);
+
+                WordWithFamSettings.PLAYERSAVE_CurrentStageIdx = 0;
+                WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx++;
+                // The check is against Count - 1, so the last sub-world in a world is never
+                // entered. With 4 sub-worlds, reaching index 3 resets to 0.
+                if (WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx >= worldd.SubWorldList.Count - 1) {
+                    WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx = 0;
+                    // The world index stops at the last world, and sub-worlds then wrap inside it.
+                    if (WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx < WordWithFamSettings.SETTINGS_WorldData.Count - 1) {
+                        //Report the Tapjoy World Progress Event
+                        Tapjoy.TrackEvent("Game Progress", "Completed World " + WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx.ToString(), 1);
+                        WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx++;
+                    }
+                }
+            }
+
+            // Stores the finished level in the same form that is parsed above.
+            WordWithFamSettings.PLAYERSAVE_LastCompletedLevel = lastLevelWorld.ToString() + "_" + lastLevelSubWorld.ToString() + "_" + lastLevelIndex.ToString();
+            base.TransitionToDirector();
+
+        }
+    }
+}
