@@ -3,7 +3,6 @@ using System.Linq;
 using Mivevik.Tools.AudioSystem;
 using Mivevik.Tools.Director;
 using Mivevik.Tools.Director.Types;
-using Mivevik.Tools.ScorePopups;
 using SelmeRel.WordsWithFam;
 using SelmeRel.WordsWithFam.BodyParts;
 using SelmeRel.WordsWithFam.Level;
@@ -115,7 +114,7 @@ public class FamLevelDirector : GameDirector {
                 WordWithFamSettings.GAMEPLAY_ValidWordsFoundInActiveLevel.Add(inWord);
                 LevelController.singleton.ConstructedWordSuccess();
 
-                AudioSystem.PlayAudio("ItsAWord");
+                AudioSystem.PlayAudio("ItsAWord", false);
                 LevelController.singleton.WordBlocks_ShowBlocksBeingDiscoveredInLevel(inWord);
             }
         } else {

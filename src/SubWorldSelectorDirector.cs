@@ -1,5 +1,4 @@
 using Mivevik.Tools.AudioSystem;
-using Mivevik.Tools.Collectibles;
 using Mivevik.Tools.Director;
 using Mivevik.Tools.Director.Types;
 using Mivevik.Tools.StateFlagSystem;

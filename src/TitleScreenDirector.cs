@@ -1,7 +1,6 @@
 using UnityEngine;
 using Mivevik.Tools.Director;
 using Mivevik.Tools.Director.Types;
-using Mivevik.Tools.Director.Types.WatchVideoFromMenu;
 using Mivevik.Tools.StateFlagSystem;
 using SelmeRel.WordsWithFam;
 

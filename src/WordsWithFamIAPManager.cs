@@ -1,6 +1,3 @@
-using Mivevik.Tools.AdsSupport;
-using Mivevik.Tools.UI.Notices;
-using Mivevik.Tools.UI.PopupStuff;
 using SelmeRel.WordsWithFam;
 using System.Collections.Generic;
 using UnityEngine;
@@ -22,6 +19,7 @@ public class WordsWithFamIAPManager : MonoBehaviour, IStoreListener
     void Start ()
     {
         singleton = this;
+        InitializePurchasing();
     }
 
     public string GetPurchaseIdForPlatfom (int inIdx)
@@ -76,7 +74,11 @@ public class WordsWithFamIAPManager : MonoBehaviour, IStoreListener
 
     public void RestorePurchases()
     {
-        
+        if (IsInitialized())
+        {
+            m_StoreExtensionProvider.GetExtension<IAppleExtensions>().RestoreTransactions((result) => {
+            });
+        }
     }
 
       //  Store Callbacks

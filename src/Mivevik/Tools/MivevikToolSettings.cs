@@ -1,4 +1,3 @@
-using MivevikCore;
 using UnityEngine;
 using UnityEngine.Audio;
 

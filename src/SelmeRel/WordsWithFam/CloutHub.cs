@@ -1,6 +1,5 @@
 using UnityEngine;
 using Mivevik.Tools.Director;
-using Mivevik.Tools.ScorePopups;
 using Mivevik.Tools.UI.Buttons;
 using Mivevik.Tools.AudioSystem;
 

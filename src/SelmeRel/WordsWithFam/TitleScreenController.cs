@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SelmeRel.WordsWithFam.OddOneOut;
 using Mivevik.Tools.UI.Buttons;
-using SelmeRel.WordsWithFam.Sarcophagus;
 using Mivevik.Tools.Jukebox;
 using Mivevik.Tools.AudioSystem;
 using SelmeRel.WordsWithFam.BodyParts;
 using SelmeRel.WordsWithFam.LevelSelector;
 using Mivevik.Tools.Director;
-using SelmeRel.WordsWithFam.Potions;
 
 namespace SelmeRel.WordsWithFam {
     public class TitleScreenController : MonoBehaviour

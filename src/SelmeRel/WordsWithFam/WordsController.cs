@@ -6,7 +6,6 @@ using Mivevik.Tools.Director;
 using Mivevik.Tools.Jukebox;
 using Mivevik.Tools.AudioSystem;
 using TapjoyUnity;
-using Mivevik.Tools.AdsSupport;
 using SelmeRel.WordsWithFam.BodyParts;
 using SelmeRel.WordsWithFam.LevelSelector;
 

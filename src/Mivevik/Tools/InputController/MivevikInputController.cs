@@ -1,6 +1,5 @@
 using UnityEngine;
 using Object = UnityEngine.Object;
-using MivevikCore;
 using Mivevik.Tools.InputController;
 
 namespace Mivevik.Tools.InputController

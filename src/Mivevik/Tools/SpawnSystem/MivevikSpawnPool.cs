@@ -81,6 +81,7 @@ namespace Mivevik.Tools.SpawnSystem
                     newEntry.transform.parent = this.transform;
                     newEntry.transform.localPosition = Vector3.zero;
                     newEntry.transform.localScale = Vector3.one;
+                    addObjectToEntry( thisEntry, newEntry );
                 }
                 
                 // Thank you!  I'm all generated!

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Mivevik.Tools.Collectibles;
-using Mivevik.Tools.Visuals.TexturedStroke;
 using SelmeRel.WordsWithFam.Level;
 using UnityEngine;
 

@@ -113,6 +113,7 @@ namespace SelmeRel.WordsWithFam.LevelSelector
             if (!availableSubWorlds[inIdx] || !WorldSelectorController.singleton.CanSelectSubworld || WordWithFamSettings.RUNTIME_InputIsCooling || GameDirectorManager.ActiveGameDirector.GetType() == typeof(CloutShopDirector))
                 return;
             SubWorldSelectorController.singleton.TransitionInActive = true;
+            WordWithFamSettings.RUNTIME_SelectedWorldIdx = targetData.WorldIdx;
             WordWithFamSettings.RUNTIME_SelectedSubWorldIdx = inIdx;
             WordWithFamSettings.RUNTIME_SelectedLevelIdx = 0;
             // The screen is frozen before the sub-world selector is shown; the ScreenshotObject is

@@ -4,7 +4,6 @@ using Mivevik.Tools;
 using Mivevik.Tools.Director;
 using Mivevik.Tools.InputController;
 using Mivevik.Tools.UI.Buttons;
-using Mivevik.Data;
 using Mivevik.Tools.AudioSystem;
 
 namespace SelmeRel.WordsWithFam.LevelSelector

@@ -3,7 +3,6 @@ using UnityEngine;
 using Mivevik.Tools.Director;
 using SelmeRel.WordsWithFam;
 using Mivevik.Tools.StateFlagSystem;
-using Mivevik.Tools.Collectibles;
 using SelmeRel.WordsWithFam.Data;
 using TapjoyUnity;
 
@@ -14,8 +13,8 @@ namespace Mivevik.Tools.Director.Types {
         }
 
         public override void TransitionToDirector() {
-            // Saved as "world_subworld_index", for example "1_2_5"; empty until the first level is
-            // completed.
+            // Saved as "world-subworld-index", for example "1-2-5"; empty until the first level is
+            // completed. The state save string uses '_' and ':' itself, so neither may appear here.
             var lastCompletedLevel = WordWithFamSettings.PLAYERSAVE_LastCompletedLevel;
             int lastLevelWorld = 0;
             int lastLevelSubWorld = 0;
@@ -23,7 +22,7 @@ namespace Mivevik.Tools.Director.Types {
 
             // Is this the first time the player is beating this level?
             if (!String.IsNullOrEmpty(lastCompletedLevel)) {
-                var splitStr = lastCompletedLevel.Split('_');
+                var splitStr = lastCompletedLevel.Split('-');
                 if (splitStr != null) {
                     // Expects three numeric parts; a shorter or non-numeric string throws here.
                     lastLevelWorld = Convert.ToInt32(splitStr[0]);
@@ -38,8 +37,8 @@ namespace Mivevik.Tools.Director.Types {
                     }
 
                     // Is this a new sub world for the player?
-                    if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelSubWorld ==
-                        lastLevelSubWorld) {
+                    if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelWorld == lastLevelWorld &&
+                        WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelSubWorld == lastLevelSubWorld) {
                         // Is this a level not already completed?
                         if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelIdx <=
                             lastLevelIndex) {
@@ -48,8 +47,8 @@ namespace Mivevik.Tools.Director.Types {
                             base.TransitionToDirector();
                             return;
                         }
-                    } else if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelSubWorld <
-                               lastLevelSubWorld) {
+                    } else if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelWorld == lastLevelWorld &&
+                               WordWithFamSettings.GAMEPLAY_ActiveLevelData.LevelSubWorld < lastLevelSubWorld) {
                         Debug.LogWarning(
                             "--- Completed a level in a sub-world was already completed!");
                         base.TransitionToDirector();
@@ -76,9 +75,8 @@ namespace Mivevik.Tools.Director.Types {
 
                 WordWithFamSettings.PLAYERSAVE_CurrentStageIdx = 0;
                 WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx++;
-                // The check is against Count - 1, so the last sub-world in a world is never
-                // entered. With 4 sub-worlds, reaching index 3 resets to 0.
-                if (WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx >= worldd.SubWorldList.Count - 1) {
+                // Past the last sub-world of the world, progress wraps to the next world's first.
+                if (WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx >= worldd.SubWorldList.Count) {
                     WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx = 0;
                     // The world index stops at the last world, and sub-worlds then wrap inside it.
                     if (WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx < WordWithFamSettings.SETTINGS_WorldData.Count - 1) {
@@ -90,7 +88,7 @@ namespace Mivevik.Tools.Director.Types {
             }
 
             // Stores the finished level in the same form that is parsed above.
-            WordWithFamSettings.PLAYERSAVE_LastCompletedLevel = lastLevelWorld.ToString() + "_" + lastLevelSubWorld.ToString() + "_" + lastLevelIndex.ToString();
+            WordWithFamSettings.PLAYERSAVE_LastCompletedLevel = lastLevelWorld.ToString() + "-" + lastLevelSubWorld.ToString() + "-" + lastLevelIndex.ToString();
             base.TransitionToDirector();
 
         }
