@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Mivevik.Tools.Director;
+using Mivevik.Tools.StateFlagSystem;
+using UnityEngine;
+
+/// <summary>Runs the program as a player does: the host with typed commands, its output read back.</summary>
+static class HostRun
+{
+    /// <summary>A save file of its own in a temporary folder, never the repository's or the user's.</summary>
+    public static string NewSave()
+    {
+        return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".json");
+    }
+
+    /// <summary>Starts the host on the save, types the commands, closes its input and returns all it printed.</summary>
+    public static string Run(string save, params string[] commands)
+    {
+        var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --save \"" + save + "\"")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false
+        };
+        using (Process host = Process.Start(start))
+        {
+            var output = host.StandardOutput.ReadToEndAsync();
+            foreach (string command in commands) host.StandardInput.WriteLine(command);
+            host.StandardInput.Close();
+            if (!host.WaitForExit(120000)) host.Kill();
+            return output.Result;
+        }
+    }
+
+    /// <summary>The text after the last "> screen" echo, i.e. what the last screen command printed, up to the next command.</summary>
+    public static string LastScreen(string output)
+    {
+        int at = output.LastIndexOf("> screen", StringComparison.Ordinal);
+        string rest = output.Substring(at + "> screen".Length);
+        int next = rest.IndexOf("\n> ", StringComparison.Ordinal);
+        return next < 0 ? rest : rest.Substring(0, next);
+    }
+}
+
+/// <summary>A fresh engine for tests that run library and game code in this process.</summary>
+static class Engine
+{
+    public static void Fresh()
+    {
+        EngineLoop.Reset();
+        Application.isPlaying = true;
+        PlayerPrefs.FilePath = HostRun.NewSave();
+        GameDirectorManager.ActiveDirectorStack.Clear();
+        GameDirectorManager.DirectorLoadStack.Clear();
+        GameDirectorManager.ActiveGameDirector = null;
+        StateManager.ResetAllPlayerStateDataToDefaults();
+    }
+
+    /// <summary>Everything written to the console while the action runs.</summary>
+    public static string Output(Action action)
+    {
+        TextWriter old = Console.Out;
+        var capture = new StringWriter();
+        Console.SetOut(capture);
+        try { action(); }
+        finally { Console.SetOut(old); }
+        return capture.ToString();
+    }
+}
