@@ -17,6 +17,13 @@ namespace Host
     {
         static Camera camera;
 
+        /// <summary>Places on the touch screen itself, for swipes where no object is named (as a fraction of the screen).</summary>
+        static readonly Dictionary<string, Vector2> ScreenPoints = new Dictionary<string, Vector2>
+        {
+            { "ScreenLeft", new Vector2(0.1f, 0.5f) }, { "ScreenRight", new Vector2(0.9f, 0.5f) },
+            { "ScreenTop", new Vector2(0.5f, 0.75f) }, { "ScreenBottom", new Vector2(0.5f, 0.25f) }
+        };
+
         static int Main(string[] args)
         {
             for (int i = 0; i + 1 < args.Length; i++)
@@ -87,7 +94,11 @@ namespace Host
         /// <summary>The centre of the object's collider (or of the object) on the screen, if it is active and on it.</summary>
         static bool ScreenPointOf(string name, out Vector2 point)
         {
-            point = Vector2.zero;
+            if (ScreenPoints.TryGetValue(name, out point))
+            {
+                point = new Vector2(point.x * camera.pixelWidth, point.y * camera.pixelHeight);
+                return true;
+            }
             GameObject target = GameObject.Find(name);
             if (target == null) return false;
             BoxCollider2D box = target.GetComponent<BoxCollider2D>();

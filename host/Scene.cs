@@ -287,8 +287,8 @@ namespace Host
             level.XtraWordsObject = extraWords.gameObject;
             level.ExtraWordsBookTransform = extraWords.transform;
 
-            // Extra-words popup; the popups and the pause menu start hidden.
-            GameObject popup = Obj("ExtraWordsPopup", levelObj.transform, 0, 0.5f);
+            // Extra-words popup; the popups and the pause menu start hidden, inside the level's contents.
+            GameObject popup = Obj("ExtraWordsPopup", contents.transform, 0, 0.5f);
             popup.SetActive(false);
             level.ExtraWordsContainer = popup;
             Label("ExtraWordsTitle", popup.transform, 0, 2f, "Extra words");
@@ -301,7 +301,7 @@ namespace Host
             buttons.Add(Button("CloseExtraWords", popup.transform, 1.8f, 1.8f, levelObj, "ExtraWords_HideDialog", 0.8f, 0.6f));
 
             // Pause menu
-            GameObject pause = Obj("PauseMenu", levelObj.transform);
+            GameObject pause = Obj("PauseMenu", contents.transform);
             pause.SetActive(false);
             level.MenuContainer = pause;
             buttons.Add(Button("Continue", pause.transform, 0, 2.6f, levelObj, "Menu_Button_Continue", 1.6f, 0.6f));
@@ -317,14 +317,14 @@ namespace Host
             level.SFXNotMuteObj = Mark("PauseSfxOn", sfx.transform, 0, 0.45f, "sfx on");
 
             // How to play
-            GameObject help = Obj("HowToPlay", levelObj.transform);
+            GameObject help = Obj("HowToPlay", contents.transform);
             help.SetActive(false);
             level.HowToPlayContainer = help;
             Label("HelpText", help.transform, 0, 1f, "Drag across the letters to form words");
             buttons.Add(Button("CloseHelp", help.transform, 1.8f, 2.8f, levelObj, "Button_Close_HowToPlay", 0.8f, 0.6f));
 
             // Level complete
-            GameObject complete = Obj("LevelComplete", levelObj.transform);
+            GameObject complete = Obj("LevelComplete", contents.transform);
             complete.SetActive(false);
             level.LevelCompleteContainer = complete;
             Label("LevelCompleteText", complete.transform, 0, 3.2f, "Level complete");
