@@ -136,14 +136,18 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>
+        /// The fields the engine serializes: public or [SerializeField], of a serializable type;
+        /// a component's own fields, or an asset's with its name.
+        /// </summary>
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
-            for (Type t = type; t != null && t != typeof(object) && t != typeof(Object)
+            for (Type t = type; t != null && t != typeof(object)
                  && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     if (IsSerializableType(f.FieldType)) yield return f;
                 }
@@ -156,7 +160,7 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
             if (t.IsValueType) return !t.IsGenericType;
-            return t.IsClass && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && t.IsSerializable;
+            return t.IsClass && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)

@@ -140,14 +140,6 @@ namespace UnityEngine
             using (JsonDocument doc = JsonDocument.Parse(json)) ReadFields(doc.RootElement, objectToOverwrite);
         }
 
-        static IEnumerable<FieldInfo> Fields(Type type)
-        {
-            for (Type t = type; t != null && t != typeof(object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && Object.IsSerializableType(f.FieldType))
-                        yield return f;
-        }
-
         static void Write(Utf8JsonWriter w, object value, Type type)
         {
             if (value == null && type == typeof(string)) w.WriteStringValue("");
@@ -169,7 +161,7 @@ namespace UnityEngine
             else
             {
                 w.WriteStartObject();
-                foreach (FieldInfo f in Fields(type))
+                foreach (FieldInfo f in Object.SerializedFields(type))
                 {
                     w.WritePropertyName(f.Name);
                     Write(w, f.GetValue(value), f.FieldType);
@@ -180,7 +172,7 @@ namespace UnityEngine
 
         static void ReadFields(JsonElement element, object target)
         {
-            foreach (FieldInfo f in Fields(target.GetType()))
+            foreach (FieldInfo f in Object.SerializedFields(target.GetType()))
             {
                 JsonElement property;
                 if (element.TryGetProperty(f.Name, out property)) f.SetValue(target, Read(property, f.FieldType));
