@@ -17,7 +17,13 @@ static class HostRun
     /// <summary>Starts the host on the save, types the commands, closes its input and returns all it printed.</summary>
     public static string Run(string save, params string[] commands)
     {
-        var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --save \"" + save + "\"")
+        return RunFrom(AppContext.BaseDirectory, save, commands);
+    }
+
+    /// <summary>The same, with the program (and its Resources) taken from another folder.</summary>
+    public static string RunFrom(string hostFolder, string save, params string[] commands)
+    {
+        var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(hostFolder, "Host.dll") + "\" --save \"" + save + "\"")
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
