@@ -108,8 +108,8 @@ public class WordsWithFamIAPManager : MonoBehaviour, IStoreListener
                 isKnownProduct = true;
 
                 if (i == 5) {
-                    WordWithFamSettings.PLAYERSETTINGS_RemoveAds = true;
                     SelmeRel.AdsManager.singleton.DestroyBannerAd();
+                    WordWithFamSettings.PLAYERSETTINGS_RemoveAds = true;
 
                     CloutShopController.singleton.UpdateForNoAds();
                 } else {
