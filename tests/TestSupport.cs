@@ -4,6 +4,10 @@ using System.IO;
 using Mivevik.Tools.Director;
 using Mivevik.Tools.StateFlagSystem;
 using UnityEngine;
+using Xunit;
+
+// The game and the library keep state in static fields, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Runs the program as a player does: the host with typed commands, its output read back.</summary>
 static class HostRun

@@ -59,7 +59,11 @@ namespace UnityEngine
         /// <summary>Drops every object, coroutine and loaded asset and restarts the clock, for tests.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in sceneObjects.ToList()) g.destroyed = true;
+            foreach (GameObject g in sceneObjects.ToList())
+            {
+                g.destroyed = true;
+                foreach (Component c in g.components) c.destroyed = true;
+            }
             sceneObjects.Clear();
             coroutines.Clear();
             pendingDestroy.Clear();
