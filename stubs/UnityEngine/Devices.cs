@@ -12,7 +12,6 @@ namespace UnityEngine
     /// <summary>An orthographic camera looking down +z, without rotation.</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public float depth;
         public int pixelWidth = 1080;

@@ -233,11 +233,9 @@ namespace UnityEngine
         public static float unscaledTime { get { return time; } }
         public static float deltaTime { get { return EngineLoop.StepSeconds; } }
         public static float fixedDeltaTime { get { return EngineLoop.StepSeconds; } }
-        public static int frameCount { get; private set; }
 
         internal static void Advance(int frame)
         {
-            frameCount = frame;
             time = (float)(frame * (double)EngineLoop.StepSeconds);
         }
     }

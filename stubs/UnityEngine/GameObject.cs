@@ -108,8 +108,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 
-        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -193,7 +191,6 @@ namespace UnityEngine
         internal virtual bool isEnabled { get { return true; } }
 
         public T GetComponent<T>() { return gameObjectField.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return gameObjectField.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectField.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectField.GetComponentsInChildren<T>(includeInactive); }
 
@@ -257,8 +254,6 @@ namespace UnityEngine
         {
             return EngineLoop.StartCoroutine(this, routine);
         }
-
-        public void StopAllCoroutines() { EngineLoop.StopCoroutinesOf(this); }
     }
 
     public class Transform : Component, IEnumerable
@@ -297,7 +292,6 @@ namespace UnityEngine
         static float Divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         public Vector3 position

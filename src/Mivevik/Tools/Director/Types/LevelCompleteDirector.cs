@@ -75,7 +75,7 @@ namespace Mivevik.Tools.Director.Types {
 
                 WordWithFamSettings.PLAYERSAVE_CurrentStageIdx = 0;
                 WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx++;
-                // Past the last sub-world of the world, progress wraps to the next world's first.
+                // Past the last sub-world of the world, the sub-world wraps to the first one.
                 if (WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx >= worldd.SubWorldList.Count) {
                     WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx = 0;
                     // The world index stops at the last world, and sub-worlds then wrap inside it.
