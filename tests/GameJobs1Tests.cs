@@ -19,21 +19,6 @@ public class GameJobs1Tests
     static readonly string[] ToFirstLevel =
         { "tap Play", "wait 1", "tap World1Sub1", "wait 1", "tap Stage1", "wait 2", "tap CloseHelp", "wait 1" };
 
-    /// <summary>A save file of its own holding the given state string ("id:value_id:value...").</summary>
-    static string SaveWith(string state)
-    {
-        string path = HostRun.NewSave();
-        File.WriteAllText(path, JsonSerializer.Serialize(new Dictionary<string, string> { { "WordTatsSave", state } }));
-        return path;
-    }
-
-    /// <summary>The value of one state id in the save file.</summary>
-    static string Saved(string save, int id)
-    {
-        string state = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(save))["WordTatsSave"];
-        return state.Split('_').Select(e => e.Split(':')).First(p => p[0] == id.ToString())[1];
-    }
-
     static string Run(string save, params string[][] parts)
     {
         return HostRun.Run(save, parts.SelectMany(p => p).ToArray());
@@ -57,13 +42,6 @@ public class GameJobs1Tests
         string rest = output.Substring(at + command.Length + 3);
         int next = rest.IndexOf("\n> ", StringComparison.Ordinal);
         return next < 0 ? rest : rest.Substring(0, next + 1);
-    }
-
-    /// <summary>Every `screen` output in order.</summary>
-    static List<string> Screens(string output)
-    {
-        return output.Split("> screen\n").Skip(1)
-            .Select(p => p.IndexOf("\n> ", StringComparison.Ordinal) is int n && n >= 0 ? p.Substring(0, n + 1) : p).ToList();
     }
 
     static string Director(string screen)
@@ -111,10 +89,10 @@ public class GameJobs1Tests
     [Fact]
     public void Boot_LoadsTheSave_SetsTheMixer_OpensTheTitle_AndFadesTheFaderOut()
     {
-        string save = SaveWith("2:12_9:1_" + Avatar);
+        string save = HostRun.SaveWith("2:12_9:1_" + Avatar);
 
         string output = HostRun.Run(save, "screen", "tap Play", "screen", "wait 1", "screen");
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
 
         Assert.Contains("[mixer] MusicVolume = -80", Boot(output));
         Assert.Contains("[mixer] SFXVolume = 0", Boot(output));
@@ -126,8 +104,8 @@ public class GameJobs1Tests
         Assert.Equal("TitleScreenDirector", Director(s[1]));
         Assert.Equal("WorldSelectDirector", Director(s[2]));
         Assert.Equal("Fuego", Label(s[2], "World1Name").text);
-        Assert.Equal("12", Saved(save, 2));
-        Assert.Equal("1", Saved(save, 9));
+        Assert.Equal("12", HostRun.Saved(save)[2]);
+        Assert.Equal("1", HostRun.Saved(save)[9]);
 
         // With the ResetEverything flag set in the game's data, the save is not loaded but written afresh.
         string folder = Path.Combine(Path.GetTempPath(), "game-reset-" + Guid.NewGuid().ToString("N"));
@@ -141,8 +119,8 @@ public class GameJobs1Tests
         string reset = HostRun.RunFrom(folder, save, "screen");
         Directory.Delete(folder, true);
 
-        Assert.Equal("0", Label(Screens(reset)[0], "TokenCount").text);
-        Assert.Equal("0", Saved(save, 2));
+        Assert.Equal("0", Label(HostRun.Screens(reset)[0], "TokenCount").text);
+        Assert.Equal("0", HostRun.Saved(save)[2]);
     }
 
     // 2. TITLE SCREEN ----------------------------------------------------------------------
@@ -156,7 +134,7 @@ public class GameJobs1Tests
             "screen", "tap Music", "screen", "tap Sfx", "tap Music", "screen", "tap Facebook",
             "tap Shop", "wait 1", "screen", "tap Music", "tap Facebook", "tap Play", "screen",
             "tap CloseShop", "wait 1", "tap Play", "wait 1", "screen");
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
 
         Assert.Contains("[ads] banner shown", Boot(output));
         Assert.Contains("[audio] FrontPage on Music (loop)", Boot(output));
@@ -184,8 +162,8 @@ public class GameJobs1Tests
         Assert.Equal("CreateCharacterDirector", Director(s[5]));
         Assert.DoesNotContain("Play", Touchable(s[5]));
 
-        Assert.Equal("0", Saved(save, 9));
-        Assert.Equal("1", Saved(save, 10));
+        Assert.Equal("0", HostRun.Saved(save)[9]);
+        Assert.Equal("1", HostRun.Saved(save)[10]);
     }
 
     // 3. AVATAR BUILDER --------------------------------------------------------------------
@@ -198,7 +176,7 @@ public class GameJobs1Tests
         string output = HostRun.Run(save, "tap Play", "wait 1", "screen",
             "tap HairRight", "tap HairRight", "tap BrowsLeft", "tap EyesRight", "tap NoseLeft",
             "tap MouthRight", "tap SkinLeft", "tap ShirtRight", "screen", "tap Done", "wait 2.5", "screen");
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
 
         Assert.Equal("CreateCharacterDirector", Director(s[0]));
         Assert.Equal("hair 2", Label(s[0], "Hair2").text);
@@ -213,7 +191,7 @@ public class GameJobs1Tests
 
         Assert.Equal("WorldSelectDirector", Director(s[2]));
         // Brow, eye, hair, nose, mouth, skin, shirt.
-        Assert.Equal("2!1!0!2!1!2!1", Saved(save, 7));
+        Assert.Equal("2!1!0!2!1!2!1", HostRun.Saved(save)[7]);
     }
 
     // 4. WORLD MAP -------------------------------------------------------------------------
@@ -221,13 +199,13 @@ public class GameJobs1Tests
     [Fact]
     public void WorldMap_ShowsProgressAndHidesLockedSubWorlds_ScrollsWithinBounds_FaceAndBackLeave()
     {
-        string save = SaveWith("4:1_5:3_" + Avatar);
+        string save = HostRun.SaveWith("4:1_5:3_" + Avatar);
 
         string output = HostRun.Run(save, "tap Play", "wait 1", "screen", "tap World1Sub3",
             "drag MapScroller TokenHub World1Name", "drag MapScroller TokenHub World1Name", "wait 1", "screen",
             "drag MapScroller Back MapScroller", "drag MapScroller Back MapScroller", "wait 1", "screen",
             "tap Face", "wait 1", "screen", "tap Done", "wait 2.5", "tap Back", "wait 1", "screen");
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
 
         Assert.Equal("WorldSelectDirector", Director(s[0]));
         Assert.Equal(("Fuego", 0f, 3.2f), Label(s[0], "World1Name"));
@@ -253,12 +231,12 @@ public class GameJobs1Tests
     [Fact]
     public void StageList_MarksStages_ScrollsWithinBorders_LockedDoesNothing_OpenStageStarts()
     {
-        string save = SaveWith("4:1_5:3_" + Avatar);
+        string save = HostRun.SaveWith("4:1_5:3_" + Avatar);
 
         string output = HostRun.Run(save, "tap Play", "wait 1", "tap World1Sub2", "wait 1", "screen",
             "tap Stage6", "wait 1", "screen", "drag StageScroller TopBorder", "wait 1", "screen",
             "drag StageScroller TopBorder", "wait 1", "screen", "tap StageBack", "wait 1", "screen");
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
 
         Assert.Equal("SubWorldSelectorDirector", Director(s[0]));
         Assert.Equal(Enumerable.Range(1, 18).Select(i => i.ToString()), Enumerable.Range(1, 18).Select(i => Label(s[0], "Stage" + i + "Number").text));
@@ -290,14 +268,14 @@ public class GameJobs1Tests
     [Fact]
     public void PlayLevel_FindsWordsOnce_LaysBlocksBySize_ClearsNonWords_CountsExtraWords()
     {
-        string save = SaveWith("1:4_" + Avatar);
+        string save = HostRun.SaveWith("1:4_" + Avatar);
 
         string output = Run(save, ToFirstLevel, new[] {
             "screen", "drag Letter2 Letter3 Letter2 Letter4", "screen", "wait 3",
             "drag Letter1 Letter2 Letter3 Letter4", "wait 3", "screen",
             "drag Letter1 Letter4", "screen", "drag Letter2 Letter3 Letter4", "wait 3", "screen",
             "drag Letter4 Letter3 Letter1", "wait 1", "screen" });
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
 
         // The level word's letters stand on a ring of radius 1 round the pan at (0, -1.9).
         Assert.Equal(new[] { "s", "w", "a", "g" }, Enumerable.Range(1, 4).Select(i => Label(s[0], "Letter" + i + "Text").text));
@@ -323,8 +301,8 @@ public class GameJobs1Tests
         // The extra word "gas" flies to the book (the ExtraWords button) and counts toward the bonus.
         Assert.DoesNotContain("ItsAWord", Reply(output, "drag Letter4 Letter3 Letter1"));
         Assert.Equal(("gas", 2.2f, -0.2f), Label(s[5], "WordLabel"));
-        Assert.Equal("5", Saved(save, 1));
-        Assert.Equal("-gas", Saved(save, 0));
+        Assert.Equal("5", HostRun.Saved(save)[1]);
+        Assert.Equal("-gas", HostRun.Saved(save)[0]);
     }
 
     // 7. SHUFFLE ---------------------------------------------------------------------------
@@ -332,11 +310,11 @@ public class GameJobs1Tests
     [Fact]
     public void Shuffle_MovesLettersToOtherRingPlaces_NotDuringAReveal()
     {
-        string save = SaveWith(Avatar);
+        string save = HostRun.SaveWith(Avatar);
 
         string output = Run(save, ToFirstLevel, new[] {
             "screen", "tap Shuffle", "screen", "drag Letter2 Letter3 Letter4", "tap Shuffle", "screen" });
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
         var before = LetterPlaces(s[0]);
         var after = LetterPlaces(s[1]);
 
@@ -356,13 +334,13 @@ public class GameJobs1Tests
     [Fact]
     public void Hint_WithoutTokensOpensTheShop_OtherwiseCostsTwoAndRevealsALetter_ACompletedBlockCounts()
     {
-        string save = SaveWith(Avatar);
+        string save = HostRun.SaveWith(Avatar);
 
         string output = Run(save, ToFirstLevel, new[] {
             "tap Hint", "wait 1", "screen", "tap ShopFacebook", "tap CloseShop", "wait 1",
             "drag Letter2 Letter3 Letter4", "wait 3", "drag Letter1 Letter2 Letter3 Letter4", "wait 3",
             "tap Hint", "screen", "tap Hint", "tap Hint", "wait 1", "screen" });
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
 
         // 0 tokens: the shop opens and nothing is spent.
         Assert.DoesNotContain("Got a Hint", Reply(output, "tap Hint", 1));
@@ -377,7 +355,7 @@ public class GameJobs1Tests
 
         // Two more hints complete "was": it counts as found, and the level is complete.
         Assert.Equal("LevelCompleteDirector", Director(s[2]));
-        Assert.Equal("24", Saved(save, 2));
+        Assert.Equal("24", HostRun.Saved(save)[2]);
     }
 
     // 9. EXTRA-WORDS POPUP -----------------------------------------------------------------
@@ -386,13 +364,13 @@ public class GameJobs1Tests
     public void ExtraWordsPopup_ShowsProgress_CollectAtFiveGivesTokensAndResets_CloseReturns()
     {
         // Five extra words already counted; "gas" makes a sixth, but the count stops at 5.
-        string save = SaveWith("1:5_" + Avatar);
+        string save = HostRun.SaveWith("1:5_" + Avatar);
 
         string output = Run(save, ToFirstLevel, new[] {
             "drag Letter4 Letter3 Letter1", "wait 1", "tap ExtraWords", "wait 1", "screen",
             "tap Collect", "wait 1", "screen", "tap ExtraWords", "wait 1", "screen",
             "tap CloseExtraWords", "wait 1", "screen" });
-        List<string> s = Screens(output);
+        List<string> s = HostRun.Screens(output);
 
         Assert.Equal("ExtraWordsPopupDirector", Director(s[0]));
         Assert.Equal(1.5f, Label(s[0], "ProgressMask").x);
@@ -407,7 +385,7 @@ public class GameJobs1Tests
 
         Assert.Equal("FamLevelDirector", Director(s[3]));
         Assert.Empty(Labels(s[3], "ExtraWordsTitle"));
-        Assert.Equal("0", Saved(save, 1));
-        Assert.Equal("5", Saved(save, 2));
+        Assert.Equal("0", HostRun.Saved(save)[1]);
+        Assert.Equal("5", HostRun.Saved(save)[2]);
     }
 }

@@ -42,16 +42,6 @@ public class GameJobs2Tests
         return HostRun.Run(save, Cmds(parts));
     }
 
-    /// <summary>What each `screen` command printed, in order.</summary>
-    static string[] Screens(string output)
-    {
-        return output.Split("> screen").Skip(1).Select(s =>
-        {
-            int next = s.IndexOf("\n> ", StringComparison.Ordinal);
-            return next < 0 ? s : s.Substring(0, next);
-        }).ToArray();
-    }
-
     /// <summary>The output from the echo of the command on.</summary>
     static string After(string output, string command)
     {
@@ -63,21 +53,6 @@ public class GameJobs2Tests
     static int Count(string text, string part)
     {
         return Regex.Matches(text, Regex.Escape(part)).Count;
-    }
-
-    /// <summary>A save as the game writes it, holding the given state string ("id:value_id:value").</summary>
-    static string SaveWith(string state)
-    {
-        string save = HostRun.NewSave();
-        File.WriteAllText(save, JsonSerializer.Serialize(new Dictionary<string, string> { { "WordTatsSave", state } }));
-        return save;
-    }
-
-    /// <summary>The saved state by id.</summary>
-    static Dictionary<int, string> Saved(string save)
-    {
-        string state = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(save))["WordTatsSave"];
-        return state.Split('_').Select(e => e.Split(':')).ToDictionary(e => int.Parse(e[0]), e => e[1]);
     }
 
     // In-process host: the host's own scene and command handling, for what only a test can do.
@@ -116,7 +91,7 @@ public class GameJobs2Tests
             "tap Menu", "screen", "wait 1", "tap PauseMusic", "tap PauseSfx", "tap Menu", "screen",
             "tap Continue", "wait 1", "screen",
             "tap Menu", "wait 1", "tap ToMenu", "wait 3", "screen");
-        string[] screens = Screens(output);
+        List<string> screens = HostRun.Screens(output);
 
         Assert.Contains("director: PauseMenuDirector", screens[0]);
         Assert.DoesNotContain("PauseMusicOn: music on (-1.0, 2.0)", screens[0]); // still sliding in
@@ -141,7 +116,7 @@ public class GameJobs2Tests
     {
         string output = Run(HostRun.NewSave(), ToStage1, "screen", "tap CloseHelp", "wait 1", "screen",
             "tap Menu", "wait 1", "tap Help", "wait 1", "tap Help", "screen", "tap CloseHelp", "wait 1", "screen");
-        string[] screens = Screens(output);
+        List<string> screens = HostRun.Screens(output);
 
         Assert.Contains("director: HowToPlayMenuDirector", screens[0]);
         Assert.Contains("HelpText: Drag across the letters", screens[0]);
@@ -161,7 +136,7 @@ public class GameJobs2Tests
     {
         string save = HostRun.NewSave();
         string output = Run(save, ToFirstLevel, FinishFirstLevel, "screen", "tap Next", "wait 3", "screen");
-        string[] screens = Screens(output);
+        List<string> screens = HostRun.Screens(output);
 
         Assert.Contains("director: LevelCompleteDirector", screens[0]);
         Assert.Contains("LevelCompleteText: Level complete", screens[0]);
@@ -175,7 +150,7 @@ public class GameJobs2Tests
         Assert.DoesNotContain("HelpText", screens[1]);
         Assert.DoesNotContain("[ads] interstitial shown", output);
 
-        Dictionary<int, string> saved = Saved(save);
+        Dictionary<int, string> saved = HostRun.Saved(save);
         Assert.Equal("1", saved[5]);       // Current_StageIdx
         Assert.Equal("0-0-0", saved[8]);   // LastComplete
         Assert.Equal("1", saved[6]);       // LevelCountSinceAdDisplay
@@ -184,12 +159,12 @@ public class GameJobs2Tests
     [Fact]
     public void EveryFourthNextShowsAnInterstitialBeforeTheNextLevel()
     {
-        string save = SaveWith("6:3"); // three Next taps already counted
+        string save = HostRun.SaveWith("6:3"); // three Next taps already counted
         string output = Run(save, ToFirstLevel, FinishFirstLevel, "tap Next", "wait 3", "screen");
 
         Assert.Contains("[ads] interstitial shown", After(output, "tap Next"));
         Assert.Contains("director: FamLevelDirector", HostRun.LastScreen(output));
-        Assert.Equal("0", Saved(save)[6]);
+        Assert.Equal("0", HostRun.Saved(save)[6]);
     }
 
     [Fact]
@@ -206,8 +181,8 @@ public class GameJobs2Tests
             FinishFirstLevel, "screen");
         Assert.Contains("director: LevelCompleteDirector", HostRun.LastScreen(replay));
         Assert.Contains("[Warning] --- Completed a level that was already completed!", replay);
-        Assert.Equal("1", Saved(save)[5]);
-        Assert.Equal("0-0-0", Saved(save)[8]);
+        Assert.Equal("1", HostRun.Saved(save)[5]);
+        Assert.Equal("0-0-0", HostRun.Saved(save)[8]);
     }
 
     // ---- 13. Token shop -----------------------------------------------------------------------
@@ -219,7 +194,7 @@ public class GameJobs2Tests
         string output = Run(save, "tap Shop", "wait 1", "screen",
             "tap Buy1", "tap RemoveAds", "tap ShopFacebook", "tap ShopFacebook", "tap ShopInstagram", "tap ShopYouTube", "wait 0.5", "screen",
             "tap CloseShop", "wait 1", "screen");
-        string[] screens = Screens(output);
+        List<string> screens = HostRun.Screens(output);
 
         Assert.Contains("director: CloutShopDirector", screens[0]);
         Assert.Contains("Buy1Text: 10 tokens (0.0, 2.6)", screens[0]);
@@ -235,7 +210,7 @@ public class GameJobs2Tests
         Assert.Contains("RemoveAdsText", screens[1]);
         Assert.Contains("director: TitleScreenDirector", screens[2]);
         Assert.DoesNotContain("ShopTitle", screens[2]);
-        Assert.Equal("90", Saved(save)[2]);
+        Assert.Equal("90", HostRun.Saved(save)[2]);
     }
 
     // ---- 14. Token hub ------------------------------------------------------------------------
@@ -243,11 +218,11 @@ public class GameJobs2Tests
     [Fact]
     public void TokenHubOpensTheShopExceptDuringARevealOrLevelComplete()
     {
-        string output = Run(SaveWith("2:7"), ToFirstLevel,
+        string output = Run(HostRun.SaveWith("2:7"), ToFirstLevel,
             "drag Letter2 Letter3 Letter4", "tap TokenHub", "wait 3", "screen",
             "tap TokenHub", "wait 1", "screen", "tap CloseShop", "wait 1",
             Words("Letter1 Letter2 Letter3 Letter4", "Letter2 Letter3 Letter1"), "tap TokenHub", "wait 1", "screen");
-        string[] screens = Screens(output);
+        List<string> screens = HostRun.Screens(output);
 
         Assert.Contains("director: FamLevelDirector", screens[0]); // tap during the reveal: no shop
         Assert.Contains("TokenCount: 7 ", screens[0]);
@@ -263,7 +238,7 @@ public class GameJobs2Tests
     public void BannerShowsOnTitleAndLevelUnlessAdsWereRemoved()
     {
         string shown = Run(HostRun.NewSave(), ToFirstLevel);
-        string removed = Run(SaveWith("11:1"), ToFirstLevel);
+        string removed = Run(HostRun.SaveWith("11:1"), ToFirstLevel);
 
         string boot = shown.Substring(0, shown.IndexOf("> tap Play", StringComparison.Ordinal));
         Assert.Contains("[ads] banner shown", boot);
@@ -329,7 +304,7 @@ public class GameJobs2Tests
     {
         string save = HostRun.NewSave();
         Run(save, "tap Music", ToFirstLevel, FinishFirstLevel);
-        Dictionary<int, string> first = Saved(save);
+        Dictionary<int, string> first = HostRun.Saved(save);
         Assert.Equal("1", first[9]);      // MusicMute
         Assert.Equal("1", first[5]);
         Assert.Equal("0-0-0", first[8]);
@@ -337,7 +312,7 @@ public class GameJobs2Tests
         // Second start: music still muted, the avatar kept (Play goes straight to the map), progress shown; level 2 is played.
         string second = Run(save, "tap Play", "wait 2.5", "screen", "tap World1Sub1", "wait 1", "screen", "tap Stage2", "wait 2",
             Words("Letter1 Letter2", "Letter1 Letter3", "Letter1 Letter2 Letter3"), "screen");
-        string[] screens = Screens(second);
+        List<string> screens = HostRun.Screens(second);
         Assert.Contains("[mixer] MusicVolume = -80", second.Substring(0, second.IndexOf("> tap Play", StringComparison.Ordinal)));
         Assert.Contains("director: WorldSelectDirector", screens[0]);
         Assert.Contains("World1Sub1Progress: 1 / 12", screens[0]);
@@ -345,8 +320,8 @@ public class GameJobs2Tests
         Assert.Contains("Stage2Current: current", screens[1]);
         Assert.Contains("director: LevelCompleteDirector", screens[2]);
         Assert.DoesNotContain("[Exception]", second);
-        Assert.Equal("2", Saved(save)[5]);
-        Assert.Equal("0-0-1", Saved(save)[8]);
+        Assert.Equal("2", HostRun.Saved(save)[5]);
+        Assert.Equal("0-0-1", HostRun.Saved(save)[8]);
 
         // Third start: the map shows both levels done.
         Assert.Contains("World1Sub1Progress: 2 / 12", HostRun.LastScreen(Run(save, "tap Play", "wait 2.5", "screen")));
@@ -355,7 +330,7 @@ public class GameJobs2Tests
     [Fact]
     public void ASaveWithAnUnknownEntryStillLoadsTheRest()
     {
-        string output = Run(SaveWith("99:1_2:5"), "screen");
+        string output = Run(HostRun.SaveWith("99:1_2:5"), "screen");
 
         Assert.Contains("[Error] --- No state for ID 99", output);
         Assert.Contains("TokenCount: 5 ", HostRun.LastScreen(output));

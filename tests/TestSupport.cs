@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.Json;
 using Mivevik.Tools.Director;
 using Mivevik.Tools.StateFlagSystem;
 using UnityEngine;
@@ -43,13 +46,32 @@ static class HostRun
         }
     }
 
-    /// <summary>The text after the last "> screen" echo, i.e. what the last screen command printed, up to the next command.</summary>
+    /// <summary>A save file of its own holding the given state string ("id:value_id:value...").</summary>
+    public static string SaveWith(string state)
+    {
+        string save = NewSave();
+        File.WriteAllText(save, JsonSerializer.Serialize(new Dictionary<string, string> { { "WordTatsSave", state } }));
+        return save;
+    }
+
+    /// <summary>The saved state by id.</summary>
+    public static Dictionary<int, string> Saved(string save)
+    {
+        string state = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(save))["WordTatsSave"];
+        return state.Split('_').Select(e => e.Split(':')).ToDictionary(e => int.Parse(e[0]), e => e[1]);
+    }
+
+    /// <summary>What each `screen` command printed, in order, up to the next command.</summary>
+    public static List<string> Screens(string output)
+    {
+        return output.Split("> screen\n").Skip(1)
+            .Select(p => p.IndexOf("\n> ", StringComparison.Ordinal) is int n && n >= 0 ? p.Substring(0, n + 1) : p).ToList();
+    }
+
+    /// <summary>What the last `screen` command printed.</summary>
     public static string LastScreen(string output)
     {
-        int at = output.LastIndexOf("> screen", StringComparison.Ordinal);
-        string rest = output.Substring(at + "> screen".Length);
-        int next = rest.IndexOf("\n> ", StringComparison.Ordinal);
-        return next < 0 ? rest : rest.Substring(0, next);
+        return Screens(output).Last();
     }
 }
 
