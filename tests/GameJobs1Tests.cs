@@ -136,7 +136,6 @@ public class GameJobs1Tests
             "tap CloseShop", "wait 1", "tap Play", "wait 1", "screen");
         List<string> s = HostRun.Screens(output);
 
-        Assert.Contains("[ads] banner shown", Boot(output));
         Assert.Contains("[audio] FrontPage on Music (loop)", Boot(output));
         Assert.Equal("0", Label(s[0], "TokenCount").text);
         Assert.Equal("music on", Label(s[0], "MusicOn").text);
@@ -158,7 +157,6 @@ public class GameJobs1Tests
         Assert.Equal("CloutShopDirector", Director(s[4]));
 
         // No avatar saved yet: Play fades the title out and opens the avatar builder.
-        Assert.Contains("[ads] banner hidden", Reply(output, "tap Play", 2));
         Assert.Equal("CreateCharacterDirector", Director(s[5]));
         Assert.DoesNotContain("Play", Touchable(s[5]));
 

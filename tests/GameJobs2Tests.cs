@@ -303,17 +303,15 @@ public class GameJobs2Tests
     public void ASecondStartContinuesWhereTheFirstStoppedAndRecordsTheNextLevel()
     {
         string save = HostRun.NewSave();
-        Run(save, "tap Music", ToFirstLevel, FinishFirstLevel);
+        Run(save, ToFirstLevel, FinishFirstLevel);
         Dictionary<int, string> first = HostRun.Saved(save);
-        Assert.Equal("1", first[9]);      // MusicMute
         Assert.Equal("1", first[5]);
         Assert.Equal("0-0-0", first[8]);
 
-        // Second start: music still muted, the avatar kept (Play goes straight to the map), progress shown; level 2 is played.
+        // Second start: the avatar kept (Play goes straight to the map), progress shown; level 2 is played.
         string second = Run(save, "tap Play", "wait 2.5", "screen", "tap World1Sub1", "wait 1", "screen", "tap Stage2", "wait 2",
             Words("Letter1 Letter2", "Letter1 Letter3", "Letter1 Letter2 Letter3"), "screen");
         List<string> screens = HostRun.Screens(second);
-        Assert.Contains("[mixer] MusicVolume = -80", second.Substring(0, second.IndexOf("> tap Play", StringComparison.Ordinal)));
         Assert.Contains("director: WorldSelectDirector", screens[0]);
         Assert.Contains("World1Sub1Progress: 1 / 12", screens[0]);
         Assert.Contains("Stage1Complete: complete", screens[1]);

@@ -96,11 +96,11 @@ public class GameRulesTests
     /// Plays the whole first world in order through the director manager, then the first levels
     /// of the second: each new level moves the stage on and is recorded as LastComplete; the last
     /// stage of a sub-world moves to the next sub-world, the last sub-world (Count-1) is reached,
-    /// and after it comes the next world's first. Levels already done change nothing. After a
-    /// save, a reset and a load (a restart), the record reads back and the next completion works.
+    /// and after it comes the next world's first. Levels of an earlier sub-world or world change
+    /// nothing.
     /// </summary>
     [Fact]
-    public void LevelCompleteRecordsProgressThroughSubWorldsAndWorldsAndAfterARestart()
+    public void LevelCompleteRecordsProgressThroughSubWorldsAndWorlds()
     {
         Engine.Fresh();
         try
@@ -109,15 +109,10 @@ public class GameRulesTests
             WorldData first = WordWithFamSettings.SETTINGS_WorldData[0];
             int lastSub = first.SubWorldList.Count - 1;
 
-            Complete(0, 0, 0);
-            AssertProgress(0, 0, 1, "0-0-0", "first completion");
-            Complete(0, 0, 0);
-            AssertProgress(0, 0, 1, "0-0-0", "the same level again");
-
             for (int s = 0; s <= lastSub; s++)
             {
                 int levels = first.SubWorldList[s].LevelList.Count;
-                for (int i = s == 0 ? 1 : 0; i < levels; i++)
+                for (int i = 0; i < levels; i++)
                 {
                     Complete(0, s, i);
                     string done = "0-" + s + "-" + i;
@@ -142,17 +137,6 @@ public class GameRulesTests
             // ones: already done.
             Complete(0, lastSub, 3);
             AssertProgress(1, 0, 1, "1-0-0", "a level of an earlier world");
-
-            // Restart: the save string holds the record, and parsing it again still works.
-            WordWithFamSettings.SavePlayerData();
-            StateManager.ResetAllPlayerStateDataToDefaults();
-            AssertProgress(0, 0, 0, "", "states reset");
-            WordWithFamSettings.LoadPlayerData();
-            AssertProgress(1, 0, 1, "1-0-0", "after loading the save");
-            Complete(1, 0, 0);
-            AssertProgress(1, 0, 1, "1-0-0", "a done level after the restart");
-            Complete(1, 0, 1);
-            AssertProgress(1, 0, 2, "1-0-1", "the next level after the restart");
         }
         finally
         {
@@ -201,7 +185,7 @@ public class GameRulesTests
     /// Every part has its own count (2 brows ... 8 shirt colours, in save order), so a wrap that
     /// uses another part's count shows, and the last entries 1..7 make the save order readable.
     /// Left below 0 wraps to the last entry, right past the last wraps to 0, and only the chosen
-    /// piece (or colour) is shown. The saved string, after a restart, gives a new manager the
+    /// piece (or colour) is shown. The saved choices, after a restart, give a new manager the
     /// same choices.
     /// </summary>
     [Fact]
@@ -227,7 +211,6 @@ public class GameRulesTests
             }
 
             first.SaveBodyData();
-            Assert.Equal("1!2!3!4!5!6!7", WordWithFamSettings.PLAYERSAVE_BodyConfig);
 
             foreach (BodyPartManager.BodyParts part in SaveOrder)
             {

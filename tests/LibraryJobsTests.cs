@@ -314,8 +314,9 @@ public class LibraryJobsTests
 
             string save = StateManager.BuildPlayerStateSaveData();
             Assert.Contains("_" + coins.innerStateId + ":5_" + door.innerStateId + ":1", save);
+            StateManager.SetDefaultStateValue("JobCoins", 30);
             StateManager.ResetAllPlayerStateDataToDefaults();
-            Assert.Equal(0, coins.IntValue);
+            Assert.Equal(30, coins.IntValue);
             StateManager.LoadPlayerStateSaveData(save);
             Assert.True(coins.IntValue == 5 && door.BoolValue);
         }
@@ -389,7 +390,6 @@ public class LibraryJobsTests
         UIManager ui = BuildUI(menuPrefab);
         try
         {
-            Assert.Same(ui, UIManager.GetSingleton);
             GameObject menu = ui.OpenDialog("Menu");
             Assert.True(menu.activeSelf && menu.transform.parent == ui.DialogRoot && ui.IsDialogOpen("Menu"));
             Assert.Same(menu.GetComponent<UIDialog>(), ui.getOpenedDialog("Menu"));

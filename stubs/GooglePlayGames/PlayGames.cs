@@ -4,14 +4,7 @@ namespace GooglePlayGames
 {
     public class PlayGamesUserProfile
     {
-        readonly string displayName, playerId, avatarUrl;
-
-        protected PlayGamesUserProfile(string displayName, string playerId, string avatarUrl)
-        {
-            this.displayName = displayName;
-            this.playerId = playerId;
-            this.avatarUrl = avatarUrl;
-        }
+        protected PlayGamesUserProfile(string displayName, string playerId, string avatarUrl) { }
     }
 }
 

@@ -39,7 +39,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -260,10 +260,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer;
-    }
+    public class AudioMixerGroup : Object { }
 
     /// <summary>Named groups and float parameters; setting one prints it.</summary>
     public class AudioMixer : Object
@@ -278,7 +275,7 @@ namespace UnityEngine.Audio
             return groups.Where(g => g.Contains(subPath)).Select(g =>
             {
                 AudioMixerGroup group;
-                if (!madeGroups.TryGetValue(g, out group)) madeGroups[g] = group = new AudioMixerGroup { name = g, audioMixer = this };
+                if (!madeGroups.TryGetValue(g, out group)) madeGroups[g] = group = new AudioMixerGroup { name = g };
                 return group;
             }).ToArray();
         }

@@ -202,36 +202,36 @@ namespace Mivevik.Tools.StateFlagSystem
         }
 
         /// <summary>
-        /// These setters write the live value field, not the default field, and then reserialize
+        /// These setters write the default value field, and then reserialize
         /// the whole library.
         /// </summary>
         public static void SetDefaultStateValue (string inStateId, bool inDefaultValue)
         {
-            GetStateByStringId(inStateId).boolValue = inDefaultValue;
+            GetStateByStringId(inStateId).defaultBoolValue = inDefaultValue;
             stateManLib.SaveStateList();
         }
 
         public static void SetDefaultStateValue(string inStateId, int inDefaultValue)
         {
-            GetStateByStringId(inStateId).intValue = inDefaultValue;
+            GetStateByStringId(inStateId).defaultIntValue = inDefaultValue;
             stateManLib.SaveStateList();
         }
 
         public static void SetDefaultStateValue(string inStateId, float inDefaultValue)
         {
-            GetStateByStringId(inStateId).floatValue = inDefaultValue;
+            GetStateByStringId(inStateId).defaultFloatValue = inDefaultValue;
             stateManLib.SaveStateList();
         }
 
         public static void SetDefaultStateValue(string inStateId, string inDefaultValue)
         {
-            GetStateByStringId(inStateId).stringValue = inDefaultValue;
+            GetStateByStringId(inStateId).defaultStringValue = inDefaultValue;
             stateManLib.SaveStateList();
         }
 
         public static void SetDefaultStateValue(string inStateId, long inDefaultValue)
         {
-            GetStateByStringId(inStateId).longValue = inDefaultValue;
+            GetStateByStringId(inStateId).defaultlongValue = inDefaultValue;
             stateManLib.SaveStateList();
         }
 
