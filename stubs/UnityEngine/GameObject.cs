@@ -168,7 +168,7 @@ namespace UnityEngine
             {
                 foreach (Component c in g.components)
                 {
-                    if (c.awoken) EngineLoop.Invoke(c, EngineLoop.FindMethod(c.GetType(), "OnDestroy", null, false), null);
+                    if (c.awoken) EngineLoop.Call(c, "OnDestroy");
                     c.destroyed = true;
                 }
                 g.destroyed = true;

@@ -104,7 +104,6 @@ namespace UnityEngine
 
         static void ActivateCopy(GameObject root)
         {
-            root.pendingActivation = false;
             foreach (var g in root.SelfAndDescendants()) g.pendingActivation = false;
             if (root.activeInHierarchy) root.OnActivationChanged(true);
         }
