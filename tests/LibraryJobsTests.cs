@@ -1,6 +1,7 @@
 // One test per tool-library job (JOBS.md 18 to 27): its public calls made as a game makes them.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GooglePlayGames.BasicApi;
 using Mivevik.Tools.AudioSystem;
 using Mivevik.Tools.Director;
@@ -91,6 +92,8 @@ public class LibraryJobsTests
             Assert.IsType<ShuffleWordPanDirector>(Dir.ActiveGameDirector);
             EngineLoop.Step();
             Assert.IsType<CloutShopDirector>(Dir.ActiveGameDirector);
+            Dir.CloseActiveDirector(typeof(CloutShopDirector)); // the last one: no director is active
+            Assert.Null(Dir.ActiveGameDirector);
 
             // Fixed updates: the level director draws its letter line in FixedUpdate.
             GameObject letter = Obj("Letter", 1, 2);
@@ -120,6 +123,23 @@ public class LibraryJobsTests
         Touch(TouchPhase.Began);
         Touch(TouchPhase.Ended);
         Assert.Equal(new[] { "DragEntered", "DownOver", "HoveringOver", "UpOver" }, probe.Got);
+        probe.Got.Clear();
+        Touch(TouchPhase.Began);
+        Touch(TouchPhase.Canceled); // cancelled by the system: released too, so the next press counts
+        Touch(TouchPhase.Began);
+        Assert.Equal(new[] { "HoveringOver", "DownOver", "HoveringOver", "UpOver", "HoveringOver", "DownOver" }, probe.Got);
+
+        // With a mouse, its buttons press and release the listener under it.
+        probe.Got.Clear();
+        Input.mousePresent = true;
+        Input.mousePosition = new Vector3(540, 960, 0);
+        InputController.singleton.forceMouseButtonDown[0] = true;
+        EngineLoop.Step();
+        Assert.Contains("DownOver", probe.Got);
+        InputController.singleton.forceMouseButtonUp[0] = true;
+        EngineLoop.Step();
+        Assert.Contains("UpOver", probe.Got);
+        Input.mousePosition = Vector3.zero;
 
         Camera other = Obj("Other").AddComponent<Camera>(); // not an input camera: refused
         Assert.Contains("[Error] --- Listener registered with a camera that is not part",
@@ -130,8 +150,11 @@ public class LibraryJobsTests
     public void Job20_AudioSystemLibraryAndPlayback()
     {
         Engine.Fresh();
-        AudioSystemEntry entry = Audio.addSystemEntry();
+        // A category helper as the very first call sets the system up itself.
+        typeof(Audio).GetField("audioSystemIsInitalized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        Audio.audioLib = null;
         AudioSystemCategory cat = Audio.AddCategory();
+        AudioSystemEntry entry = Audio.addSystemEntry();
         try
         {
             Assert.Equal(4, entry.clipIdentifier); // the library holds ids 0 to 3
@@ -241,6 +264,8 @@ public class LibraryJobsTests
         var overlord = Obj(MivevikSpawnPoolOverlord.OverlordObjName).AddComponent<MivevikSpawnPoolOverlord>();
         MivevikSpawnPool fx = Pool(overlord, "Effects", spark, 2);
         overlord.preGenerateSpawnPools();
+        fx.clearPrefabEntriesFromPool(spark); // cleared and made again in the editor: only the new ones stay
+        fx.generateObjectPoolForEditor();
         Assert.Equal(2, fx.entryArray[0].availableObjectArray.Length);
         Application.isPlaying = true;
         EngineLoop.Step(); // the overlord's Start readies the editor-made objects for play
@@ -312,13 +337,15 @@ public class LibraryJobsTests
             EngineLoop.Step();
             Assert.Equal(Color.green, mat.color);
 
+            State name = StateManager.addNewState(State.flagTypes.stringType, cat, "JobName");
+            name.StringValue = "a_b";
             string save = StateManager.BuildPlayerStateSaveData();
             Assert.Contains("_" + coins.innerStateId + ":5_" + door.innerStateId + ":1", save);
             StateManager.SetDefaultStateValue("JobCoins", 30);
             StateManager.ResetAllPlayerStateDataToDefaults();
             Assert.Equal(30, coins.IntValue);
             StateManager.LoadPlayerStateSaveData(save);
-            Assert.True(coins.IntValue == 5 && door.BoolValue);
+            Assert.True(coins.IntValue == 5 && door.BoolValue && name.StringValue == "a_b");
         }
         finally
         {
@@ -387,7 +414,7 @@ public class LibraryJobsTests
         Engine.Fresh();
         UIDialog menuPrefab = DialogPrefab("Menu", UIManager.UILayers.Menus);
         menuPrefab.DialogBlocksBackSceneInteractions = true;
-        UIManager ui = BuildUI(menuPrefab);
+        UIManager ui = BuildUI(menuPrefab, DialogPrefab("Note", UIManager.UILayers.Messages, true));
         try
         {
             GameObject menu = ui.OpenDialog("Menu");
@@ -399,6 +426,14 @@ public class LibraryJobsTests
             menu.GetComponent<UIDialog>().CloseThisDialog();
             Assert.False(menu.activeSelf || ui.IsDialogOpen("Menu") || ui.OpenDialogsBlocksBackInteractions());
             Assert.Same(menu, ui.OpenDialog("Menu")); // the pooled copy comes back
+
+            // A stackable dialog opens once per pooled copy; one more open gets nothing and counts for nothing.
+            Assert.NotNull(ui.OpenDialog("Note"));
+            Assert.Contains("[Error] --- OpenDialog::ERROR: No free pooled copy of dialog Note", Engine.Output(() => Assert.Null(ui.OpenDialog("Note"))));
+            ui.CloseDialog("Note");
+            Assert.False(ui.IsDialogOpen("Note"));
+            ui.generateObjectPool(); // pools rebuilt while playing still open
+            Assert.NotNull(ui.OpenDialog("Note"));
 
             // A button: a release over it sends its message, with itself, to the target.
             CameraAndInput();

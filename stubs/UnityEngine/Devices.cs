@@ -39,7 +39,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
@@ -48,12 +48,13 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    /// <summary>Touches are set by the host or a test before each frame; there is no mouse.</summary>
+    /// <summary>Touches are set by the host or a test before each frame; the touch screen has no mouse, a test may plug one in.</summary>
     public static class Input
     {
         public static Touch[] touches = new Touch[0];
         public static int touchCount { get { return touches.Length; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static bool mousePresent;
+        public static Vector3 mousePosition = Vector3.zero;
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
     }

@@ -71,6 +71,7 @@ namespace UnityEngine
             frame = 0;
             Time.Advance(0);
             Input.touches = new Touch[0];
+            Input.mousePresent = false;
         }
 
         static List<Component> LiveComponents()

@@ -113,6 +113,11 @@ namespace Mivevik.Tools.AudioSystem
         // CATEGORIZATION FUNCTIONS ------------------
         public static AudioSystemCategory AddCategory()
 		{
+            if ( IsInitalized() == false )
+            {
+                return null;
+            }
+
 			AudioSystemCategory returnCategory = new AudioSystemCategory();
 			
 			returnCategory.CategoryIdentifier = GetAvailableCategoryIdentifer();
@@ -126,8 +131,19 @@ namespace Mivevik.Tools.AudioSystem
         
 		public static void DeleteCategory( AudioSystemCategory inCat )
 		{
+            if ( IsInitalized() == false )
+            {
+                return;
+            }
+
             // An "Uncategorized" category must exist, or this line throws on the null result.
             int uncatCatId = GetCategoryByString(UncategorizedCatName).CategoryIdentifier;
+
+            // Uncategorized itself stays, so its entries keep a category to point at.
+            if ( inCat.CategoryIdentifier == uncatCatId )
+            {
+                return;
+            }
 
 			// Find all audio entries with this category and set their cat back to uncategorized
 			List<AudioSystemEntry> foundEntries = GetAllEntriesInCategory(inCat);
@@ -160,6 +176,11 @@ namespace Mivevik.Tools.AudioSystem
 
         public static int GetCategoryIndex ( int inCatId )
         {
+            if ( IsInitalized() == false )
+            {
+                return ( 0 );
+            }
+
             for ( int aryIdx = 0; aryIdx < audioLib.audioCategoryList.Count; aryIdx++ )
             {
                 if ( audioLib.audioCategoryList[aryIdx].CategoryIdentifier == inCatId )
@@ -175,11 +196,21 @@ namespace Mivevik.Tools.AudioSystem
         
         public static AudioSystemCategory GetCategoryById ( int inId )
         {
+            if ( IsInitalized() == false )
+            {
+                return null;
+            }
+
             return ( audioLib.audioCategoryList.Find ( s => s.CategoryIdentifier == inId ) );
         }
         
         public static AudioSystemCategory GetCategoryByString ( string inCatName )
         {
+            if ( IsInitalized() == false )
+            {
+                return null;
+            }
+
             return ( audioLib.audioCategoryList.Find ( s => s.CategoryName == inCatName ) );
         }
         
@@ -301,6 +332,11 @@ namespace Mivevik.Tools.AudioSystem
 		
 		public static void DeleteSystemEntry( AudioSystemEntry inEntry )
 		{
+            if ( IsInitalized() == false )
+            {
+                return;
+            }
+
 			audioLib.audioEntryList.Remove( inEntry );
 		}
 		

@@ -222,7 +222,8 @@ namespace Mivevik.Tools.Director
             
             // The next "Load" request will occur right before the transition, by design. This next part sets up the transition portion
             // of the loading cycle
-            if (ActiveGameDirectorExists)
+            // A director that has just closed is off the stack and is not placed in the background.
+            if (ActiveGameDirectorExists && ActiveDirectorStack.Contains(ActiveGameDirector))
             {
                 Debug.Log(DebugColor + "--- Director Placed in Background: " + ActiveGameDirector.DirectorID + "</color>");
                 ActiveGameDirector.DirectorPlacedInBackground();
@@ -335,7 +336,7 @@ namespace Mivevik.Tools.Director
             }
             
             // Throws on an empty stack. ActiveGameDirector is not changed here, so it still points
-            // at the closed director until a new load or the foreground step replaces it.
+            // at the closed director until a new load, the foreground step or the clear below replaces it.
             ActiveDirectorStack.Pop();
             
             // If there is stuff queued up, load it!
@@ -345,10 +346,11 @@ namespace Mivevik.Tools.Director
             {
                 // Place the element back in the foreground if there are still active ones
                 ActiveGameDirector = ActiveDirectorStack.Peek();
-                // When both the queue and the stack are empty, ActiveGameDirector keeps pointing
-                // at the closed director and keeps receiving updates.
                 ActiveGameDirector.DirectorPlacedInForeground();
             }
+            else
+                // Nothing is left open, so the closed director stops receiving updates.
+                ActiveGameDirector = null;
         }
         #endregion Completions
 

@@ -122,6 +122,9 @@ namespace Mivevik.Tools.InputController
                     Debug.Log("--- InputController: Adding new listener - " + newListener.listenerScript.name + " to camera " + newListener.myCamera);
                 }
             }
+            // With a mouse (desktop or editor) the mouse pass runs too.
+            if (Input.mousePresent)
+                updateInput_Mouse();
             updateInput_Touch();
         }
 
@@ -244,13 +247,14 @@ namespace Mivevik.Tools.InputController
             lastInputPosition = currentInputPosition;
             currentInputPosition = Input.mousePosition;
 
-            // Cleared once per input, not once per camera, so hits found through earlier cameras
-            // stay in the list for later ones.
+            // The modal flag is cleared once per input; the hits are cleared again for each camera,
+            // so a listener only counts hits from its own camera's ray.
             updateInput_raycasts.Clear();
             updateInput_modalListenerReached = false;
 
             foreach (Camera thisCamera in sourceInputCameras)
             {
+                updateInput_raycasts.Clear();
                 var touchWorldPosition = thisCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, thisCamera.transform.position.z));
                 lastCamWorldTouchPositionDict[thisCamera] = touchWorldPosition;
 
@@ -348,7 +352,6 @@ namespace Mivevik.Tools.InputController
                     {
                         updateInput_Mouse_buttonUp(0, listenersForCamera);
                         mouseButtonDown[thisCamera][0] = false;
-                        forceMouseButtonUp[0] = false;
                     }
                 }
                 if (Input.GetMouseButtonUp(1) || forceMouseButtonUp[1])
@@ -357,7 +360,6 @@ namespace Mivevik.Tools.InputController
                     {
                         updateInput_Mouse_buttonUp(1, listenersForCamera);
                         mouseButtonDown[thisCamera][1] = false;
-                        forceMouseButtonUp[1] = false;
                     }
                 }
 
@@ -511,11 +513,11 @@ namespace Mivevik.Tools.InputController
 
         /// <summary>
         /// The touch index is the position in Input.touches, which is also the slot used in the
-        /// per-touch arrays.
+        /// per-touch arrays; touches past the last slot are not tracked.
         /// </summary>
         void updateInput_Touch()
         {
-            for (int i = 0; i < Input.touchCount; ++i)
+            for (int i = 0; i < Input.touchCount && i < INPUT_MAX_TOUCHES; ++i)
             {
                 currentTouch = Input.touches[i];
                 updateInput_UpdateFromTouch(currentTouch, i);
@@ -533,12 +535,14 @@ namespace Mivevik.Tools.InputController
 
             lastTouchInputPosition[inTouchNum] = currentTouchInputPosition[inTouchNum];
             currentTouchInputPosition[inTouchNum] = inTouch.position;
-            // Cleared once per touch, so each touch starts with no hits and no modal block.
+            // Cleared once per touch, so each touch starts with no hits and no modal block; the hits
+            // are cleared again for each camera.
             updateInput_raycasts.Clear();
             updateInput_modalListenerReached = false;
 
             foreach (Camera thisCamera in sourceInputCameras)
             {
+                updateInput_raycasts.Clear();
                 var touchWorldPosition = thisCamera.ScreenToWorldPoint(new Vector3(inTouch.position.x, inTouch.position.y, thisCamera.transform.position.z));
                 lastCamWorldTouchPositionDict[thisCamera] = touchWorldPosition;
 
@@ -610,9 +614,9 @@ namespace Mivevik.Tools.InputController
                     }
                 });// end: iterate through listener list
 
-                // Only the Ended phase releases a touch; the per-camera flag keeps a touch from
-                // releasing twice.
-                if (inTouch.phase == TouchPhase.Ended) // Touch Up
+                // The Ended and Canceled phases release a touch; the per-camera flag keeps a touch
+                // from releasing twice.
+                if (inTouch.phase == TouchPhase.Ended || inTouch.phase == TouchPhase.Canceled) // Touch Up
                 {
                     if (touchesDownForCam[thisCamera][inTouchNum])
                     {

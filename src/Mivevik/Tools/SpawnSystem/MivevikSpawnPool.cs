@@ -192,6 +192,8 @@ namespace Mivevik.Tools.SpawnSystem
 				{
 					GameObject.DestroyImmediate( thisInstance );
 				}
+				
+				thisEntry.availableObjectArray = null;
 			}
 		}
 		// OBJECT POOL DESTROY
@@ -342,8 +344,13 @@ namespace Mivevik.Tools.SpawnSystem
 			}
 			
 			GameObject newObj = null;
-			// An unregistered prefab logs an error and then throws on the null entry.
+			// An unregistered prefab logs an error and gets nothing, as at the limit.
 			MivevikSpawnPoolEntry thisEntry = getEntryWithPrefab ( targPrefab );
+			
+			if ( thisEntry == null )
+			{
+				return ( null );
+			}
 			
 			if ( thisEntry.runtimeAvailableObjectArray.Count == 0 )
 			{

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System;
 
 namespace Mivevik.Tools.StateFlagSystem
@@ -35,12 +36,11 @@ namespace Mivevik.Tools.StateFlagSystem
             ManagerBeingInitalized = true;
             //-- Find instance of flag library - this requires the library to be loaded into memory as a resource
             GameObject stateManLibObject = Resources.Load("StateManagerLibrary") as GameObject;
-            // On either failure below, ManagerBeingInitalized stays true and
-            // StateManagerInitalized stays false, so later calls to InitStateManager return at
-            // once without retrying.
+            // On either failure below, both flags end false, so a later call tries again.
             if (stateManLibObject == null)
             {
                 Debug.LogError("--- Unable to initalize State Manager - StateManagerLibrary object does not exist.");
+                ManagerBeingInitalized = false;
                 return;
             }
             //-- Load library
@@ -48,6 +48,7 @@ namespace Mivevik.Tools.StateFlagSystem
             if (stateManLib == null)
             {
                 Debug.LogError("--- Unable to initalize State Manager - StateManagerLibrary object does not have a StateManagerLibrary component.");
+                ManagerBeingInitalized = false;
                 return;
             }
             //-- Import & Setup Lists
@@ -243,6 +244,10 @@ namespace Mivevik.Tools.StateFlagSystem
 
         public static List<State> GetAllStatesInCategory (StateCategory inCat)
         {
+            // No category (an unknown index, or no manager) holds no states.
+            if (inCat == null)
+                return new List<State>();
+
             return stateManLib.stateList.FindAll(s => s.myStateCategoryIdx == inCat.CategoryIdx);
         }
 
@@ -327,8 +332,8 @@ namespace Mivevik.Tools.StateFlagSystem
                         valueData = (thisState.floatValue).ToString(CultureInfo.InvariantCulture);
                         break;
                     case State.flagTypes.stringType:
-                        // Only ':' is checked here; a '_' in a string value also splits the entry
-                        // when loaded.
+                        // Only ':' is checked here; a '_' in a string value is kept on load unless
+                        // digits follow it up to a ':', a '_' or the end, as at the next id.
                         if (thisState.stringValue.Contains(stateDataSeperator.ToString()))
                         {
                             Debug.LogWarning("---- WARNING: String state type named " + thisState.stateName + " uses the stateDataSeperator character of " + stateDataSeperator.ToString() + " which WILL cause problems!");
@@ -359,10 +364,10 @@ namespace Mivevik.Tools.StateFlagSystem
             if (string.IsNullOrEmpty(inString))
                 return;
 
-            char[] seperators = { stateSeperator };
             // Each entry must be id:value; a non-numeric id makes Convert.ToInt32 throw, and that
-            // is not caught.
-            string[] stateEntries = inString.Split(seperators);
+            // is not caught. Entries split only at a '_' before the next id, so a '_' followed by
+            // other text inside a string value stays in the value.
+            string[] stateEntries = Regex.Split(inString, stateSeperator + "(?=[0-9]+(?:" + stateDataSeperator + "|" + stateSeperator + "|$))");
 
             foreach (string thisStateData in stateEntries)
             {
@@ -587,8 +592,8 @@ namespace Mivevik.Tools.StateFlagSystem
                 return;
             }
 
-            // Returns empty arrays when the category has states of none, but throws if catIdx
-            // names no category.
+            // Returns empty arrays when the category has states of none or catIdx names no
+            // category.
             var stateList = GetAllStatesInCategory(catIdx);
 
             stateNames = new string[stateList.Count];

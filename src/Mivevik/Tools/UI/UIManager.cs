@@ -144,6 +144,10 @@ namespace Mivevik.Tools.UI {
 					newEntryList.Add(tmp);
 				}				
 				pool.PooledEntries = newEntryList.ToArray();	
+				// Pools rebuilt after the singleton's first set-up are seeded here instead.
+				if (Initalized) {
+					pool.RuntimeAvailableEntryList.AddRange(newEntryList);
+				}
 			}
 		}
 
@@ -180,10 +184,13 @@ namespace Mivevik.Tools.UI {
 			Debug.LogWarning ("- OPENING DIALOG: " + inDialogId );
 						
 			UIManagerPoolEntry tmpEntry = PooledDialogList.Find(s => s.DialogID == inDialogId);
+			// Takes the first free instance. PoolCountToGenerate and the number of open copies
+			// decide how many can be open at once; with none free nothing opens.
+			if (tmpEntry.RuntimeAvailableEntryList.Count == 0) {
+				Debug.LogError("--- OpenDialog::ERROR: No free pooled copy of dialog " + inDialogId);
+				return null;
+			}
 			this.OpenedDialogList.Add(tmpEntry);
-			// Takes the first free instance. The pool must hold one, which means
-			// PoolCountToGenerate and the number of open copies decide how many can be open at
-			// once.
 			GameObject newDialog = tmpEntry.RuntimeAvailableEntryList[0];
 			tmpEntry.RuntimeAvailableEntryList.RemoveAt(0);
 			tmpEntry.RuntimeInUseEntryList.Add(newDialog);
@@ -249,6 +256,9 @@ namespace Mivevik.Tools.UI {
 
         public UIDialog getOpenedDialog(string inDialogId) {
             UIDialog Dialog = AllDialogList.Find(s => s.DialogID == inDialogId);
+            if (Dialog == null) {
+                return null;
+            }
 
             UIDialog DialogInScene = LayeredDialogs[Dialog.DialogLayer].Find(s => s.DialogID == inDialogId);
 
