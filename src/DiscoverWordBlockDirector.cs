@@ -14,6 +14,7 @@ public class DiscoverWordBlockDirector : GameDirector {
     public static LevelWordBlock WordBlockDiscovered;
     private Vector3 gunStartPos;
     private float startTime;
+    private Coroutine buzzRoutine;
 
     public override string DirectorID {
         get { return "DiscoverWordBlockDirector"; }
@@ -36,7 +37,7 @@ public class DiscoverWordBlockDirector : GameDirector {
         gunStartPos = LevelController.singleton.TattooHandObj.transform.position;
 
         WordsController.singleton.StartCoroutine(PerformAnimations());
-        WordsController.singleton.StartCoroutine(WaitThenBuzz());
+        buzzRoutine = WordsController.singleton.StartCoroutine(WaitThenBuzz());
     }
 
     private IEnumerator PerformAnimations() {
@@ -65,6 +66,8 @@ public class DiscoverWordBlockDirector : GameDirector {
             }
         }
 
+        // A reveal done within the half second also cancels the gun sound still waiting to start.
+        WordsController.singleton.StopCoroutine(buzzRoutine);
         AudioSystem.StopAudio(AudioSystem.GetEntryByKey("TattooGun"));
         positionReached = false;
         while (!positionReached) {
@@ -81,8 +84,8 @@ public class DiscoverWordBlockDirector : GameDirector {
     }
 
     private IEnumerator WaitThenBuzz() {
-        // Starts the looping gun sound half a second into the reveal; it is stopped after the last
-        // letter.
+        // Starts the looping gun sound half a second into the reveal; it is stopped, or never
+        // started, after the last letter.
         yield return new WaitForSeconds(0.5f);
         AudioSystem.PlayAudio("TattooGun", true);
     }

@@ -106,6 +106,13 @@ public class ScreenshotObject : MonoBehaviour
 
         PlaceOffScreen();
     }
+    private void OnDestroy()
+    {
+        // The textures and the mesh made in Start go with the object.
+        Destroy(renderTex);
+        Destroy(TargetTexture);
+        Destroy(GetComponent<MeshFilter>().mesh);
+    }
     private void FixedUpdate()
     {
         if (isFadingIn)

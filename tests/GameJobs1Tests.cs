@@ -233,7 +233,8 @@ public class GameJobs1Tests
 
         string output = HostRun.Run(save, "tap Play", "wait 1", "tap World1Sub2", "wait 1", "screen",
             "tap Stage6", "wait 1", "screen", "drag StageScroller TopBorder", "wait 1", "screen",
-            "drag StageScroller TopBorder", "wait 1", "screen", "tap StageBack", "wait 1", "screen");
+            "drag StageScroller TopBorder", "wait 1", "screen", "tap StageBack", "wait 1", "screen",
+            "tap World1Sub2", "tap World1Sub2", "wait 2", "screen");
         List<string> s = HostRun.Screens(output);
 
         Assert.Equal("SubWorldSelectorDirector", Director(s[0]));
@@ -253,6 +254,9 @@ public class GameJobs1Tests
         Assert.True(scrolled > before + 1, "not scrolled: " + before + " -> " + scrolled);
         Assert.Equal(scrolled, Label(s[3], "Stage16Number").y);
         Assert.Equal("WorldSelectDirector", Director(s[4]));
+        // Reopened (the first tap after a drag is ignored), the list starts unscrolled.
+        Assert.Equal(Label(s[0], "Stage18Number").y, float.Parse(Regex.Match(s[5], @"Stage\d+Number: 18 \(-?[\d.]+, (-?[\d.]+)\)").Groups[1].Value,
+            System.Globalization.CultureInfo.InvariantCulture));
 
         // The current stage starts its level (a new start: reopened lists reuse the entries in another order).
         string level = HostRun.Run(save, "tap Play", "wait 1", "tap World1Sub2", "wait 1", "tap Stage4", "wait 2", "screen");

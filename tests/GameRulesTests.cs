@@ -341,6 +341,12 @@ public class GameRulesTests
             AssertVector(new Vector3(1f, 1f, 1f), three.WordBlockContainerTrans.localScale);
             AssertVector(new Vector3(0.77f, 0.57f, 0f), three.WordBlockContainerTrans.localPosition);
 
+            // An empty entry gets no block; it still counts toward the spacing.
+            LevelController gap = NewLevelController("LevelGap");
+            WordWithFamSettings.GAMEPLAY_SetupNewLevelDataForLevel(Level("swag", "wag", "", "swag"));
+            Engine.Output(gap.WordBlocks_GenerateBlocks);
+            AssertBlocks(gap, new[] { "wag", "swag" }, new[] { 0f, 0f }, new[] { -2.375f, -1.625f });
+
             LevelController six = NewLevelController("LevelSix");
             WordWithFamSettings.GAMEPLAY_SetupNewLevelDataForLevel(Level("with", "it", "hi", "wit", "hit", "with", "whit"));
             Engine.Output(six.WordBlocks_GenerateBlocks);

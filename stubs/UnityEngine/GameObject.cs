@@ -254,6 +254,8 @@ namespace UnityEngine
         {
             return EngineLoop.StartCoroutine(this, routine);
         }
+
+        public void StopCoroutine(Coroutine routine) { routine.done = true; }
     }
 
     public class Transform : Component, IEnumerable

@@ -53,7 +53,8 @@ namespace SelmeRel.WordsWithFam {
                    BodyPartManager.singleton == null ||
                    WorldSelectorController.singleton == null ||
                    SubWorldSelectorController.singleton == null ||
-                   CloutShopController.singleton == null)
+                   CloutShopController.singleton == null ||
+                   TransitionController.singleton == null)
             {
                 yield return new WaitForEndOfFrame();
             }

@@ -296,7 +296,7 @@ namespace SelmeRel.WordsWithFam.Level
 				WordBlockList.ForEach (s => {
 					float verticalSpan = WordWithFamSettings.ADMINSETTING_Level_WordblockLetterHeight * wordCount;
 					float startY = verticalSpan / 2f + 1.25f;
-					for (int i = 0; i < wordCount; i++) {
+					for (int i = 0; i < WordBlockList.Count; i++) {
 						WordBlockList[i].transform.localPosition = new Vector3 (0f, -(startY - (WordWithFamSettings.ADMINSETTING_Level_WordblockLetterHeight * i)), 0f);
 
 						// With four or fewer words there is a single column, so the total width is

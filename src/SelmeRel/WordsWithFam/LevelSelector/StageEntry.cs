@@ -53,9 +53,8 @@ namespace SelmeRel.WordsWithFam.LevelSelector
             else
             {
                 Color tempCol = ButtonDownSprite.color;
-                // The press highlight fades over half a second of frame time, using the fixed step
-                // rather than this frame's time.
-                tempCol.a = Mathf.MoveTowards(tempCol.a, 0, Time.fixedDeltaTime * 2);
+                // The press highlight fades over half a second of frame time.
+                tempCol.a = Mathf.MoveTowards(tempCol.a, 0, Time.deltaTime * 2);
                 ButtonDownSprite.color = tempCol;
 
                 if (tempCol.a <= 0)

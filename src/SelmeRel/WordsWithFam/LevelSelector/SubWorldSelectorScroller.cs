@@ -19,6 +19,7 @@ namespace SelmeRel.WordsWithFam.LevelSelector
 		{
 			SubWorldSelectorController.singleton.StageContainer.position = Vector3.zero;
 			TargetPosition = Vector3.zero;		
+			dragTargYPos = 0f;
 			InputController.registerInputListener(this, boxCol, WordsController.GameCamera, false);
 		}
 		
