@@ -247,9 +247,8 @@ namespace Mivevik.Tools.InputController
             lastInputPosition = currentInputPosition;
             currentInputPosition = Input.mousePosition;
 
-            // The modal flag is cleared once per input; the hits are cleared again for each camera,
-            // so a listener only counts hits from its own camera's ray.
-            updateInput_raycasts.Clear();
+            // The modal flag is cleared once per input; the hits are cleared for each camera, so a
+            // listener only counts hits from its own camera's ray.
             updateInput_modalListenerReached = false;
 
             foreach (Camera thisCamera in sourceInputCameras)
@@ -535,9 +534,8 @@ namespace Mivevik.Tools.InputController
 
             lastTouchInputPosition[inTouchNum] = currentTouchInputPosition[inTouchNum];
             currentTouchInputPosition[inTouchNum] = inTouch.position;
-            // Cleared once per touch, so each touch starts with no hits and no modal block; the hits
-            // are cleared again for each camera.
-            updateInput_raycasts.Clear();
+            // Cleared once per touch, so each touch starts with no modal block; the hits are cleared
+            // for each camera.
             updateInput_modalListenerReached = false;
 
             foreach (Camera thisCamera in sourceInputCameras)
