@@ -14,7 +14,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-public class GameJobs2Tests
+public class GamePopupsAndServicesTests
 {
     // ---- helpers ------------------------------------------------------------------------------
 

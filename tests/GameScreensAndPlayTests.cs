@@ -8,7 +8,7 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
-public class GameJobs1Tests
+public class GameScreensAndPlayTests
 {
     // HELPERS ------------------------------------------------------------------------------
 
