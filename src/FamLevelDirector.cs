@@ -101,13 +101,13 @@ public class FamLevelDirector : GameDirector {
         if (string.IsNullOrEmpty(lineStr))
             return;
 
-        WorldResolution_CheckForResolution(lineStr);
+        WordResolution_CheckForResolution(lineStr);
         // The selection and the drawn line are cleared only after the word has been checked.
         LineBuilderList.Clear();
         LevelController.singleton.LetterSelectionLine.positionCount = 0;
     }
 
-    private void WorldResolution_CheckForResolution(string inWord) {
+    private void WordResolution_CheckForResolution(string inWord) {
         if (WordWithFamSettings.GAMEPLAY_ActiveLevelData.ValidWords.Contains(inWord)) {
             // Repeating a word already found gives no feedback at all.
             if (!WordWithFamSettings.GAMEPLAY_ValidWordsFoundInActiveLevel.Contains(inWord)) {

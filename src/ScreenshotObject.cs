@@ -46,21 +46,21 @@ public class ScreenshotObject : MonoBehaviour
 
         // The viewport corners are turned into world points so the quad covers exactly what the
         // game camera sees.
-        Vector3 topLeft = WordsController.GameCamera.ViewportToWorldPoint(new Vector3(0, 0, 0));
-        Vector3 bottomRight = WordsController.GameCamera.ViewportToWorldPoint(new Vector3(1, 1, 0));
+        Vector3 bottomLeft = WordsController.GameCamera.ViewportToWorldPoint(new Vector3(0, 0, 0));
+        Vector3 topRight = WordsController.GameCamera.ViewportToWorldPoint(new Vector3(1, 1, 0));
 
-        topLeft.z = 0;
-        bottomRight.z = 0;
+        bottomLeft.z = 0;
+        topRight.z = 0;
 
         Mesh mesh = new Mesh();
         Vector3[] vertices = new Vector3[4];
 
         // Vertex order 0 and 1 along one edge, 2 and 3 along the opposite one, matching the UVs
         // PartA to PartD and the two triangles below.
-        vertices[0] = topLeft;
-        vertices[1] = new Vector3(bottomRight.x, topLeft.y, 0);
-        vertices[2] = new Vector3(topLeft.x, bottomRight.y, 0);
-        vertices[3] = bottomRight;
+        vertices[0] = bottomLeft;
+        vertices[1] = new Vector3(topRight.x, bottomLeft.y, 0);
+        vertices[2] = new Vector3(bottomLeft.x, topRight.y, 0);
+        vertices[3] = topRight;
 
         Vector2[] uvs = new Vector2[vertices.Length];
         uvs[0] = PartA;

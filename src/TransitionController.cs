@@ -37,13 +37,13 @@ public class TransitionController : MonoBehaviour {
         }
     }
 
-    public void DoTransition_SlideOnScreen (GameObject SlideOffScreenObj, float startXPos, float endXPos, GameObject ResponseObject, string ResponseMethod)
+    public void DoTransition_SlideOnScreen (GameObject SlideOnScreenObj, float startXPos, float endXPos, GameObject ResponseObject, string ResponseMethod)
     {
-        SlideOffScreenObj.transform.localPosition = new Vector3(startXPos, SlideOffScreenObj.transform.localPosition.y, SlideOffScreenObj.transform.localPosition.z);
-        SlideOffScreenObj.SetActive(true);
+        SlideOnScreenObj.transform.localPosition = new Vector3(startXPos, SlideOnScreenObj.transform.localPosition.y, SlideOnScreenObj.transform.localPosition.z);
+        SlideOnScreenObj.SetActive(true);
 
         Hashtable moveAMHash = new Hashtable();
-        moveAMHash.Add("position", new Vector3(endXPos, SlideOffScreenObj.transform.localPosition.y, SlideOffScreenObj.transform.localPosition.z));
+        moveAMHash.Add("position", new Vector3(endXPos, SlideOnScreenObj.transform.localPosition.y, SlideOnScreenObj.transform.localPosition.z));
         moveAMHash.Add("easetype", iTween.EaseType.easeInSine);
         if (ResponseObject != null)
         {
@@ -53,7 +53,7 @@ public class TransitionController : MonoBehaviour {
         moveAMHash.Add("islocal", true);
         moveAMHash.Add("time", .5f);
 
-        iTween.MoveTo(SlideOffScreenObj, moveAMHash);
+        iTween.MoveTo(SlideOnScreenObj, moveAMHash);
     }
 
     public void DoTransition_SlideOffScreen (GameObject SlideOffScreenObj, float targXPos, GameObject ResponseObject, string ResponseMethod)

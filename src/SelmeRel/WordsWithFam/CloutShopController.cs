@@ -41,7 +41,7 @@ namespace SelmeRel.WordsWithFam {
             Mivevik.Tools.Director.GameDirectorManager.ToggleActiveDirector(typeof(CloutShopDirector));
             // The final string names the callback run when the slide finishes, which enables the
             // dialog buttons.
-            TransitionController.singleton.DoTransition_SlideOnScreen(gameObject, OffScreenPos, 0f, gameObject, "CloudShopDialogOpened");
+            TransitionController.singleton.DoTransition_SlideOnScreen(gameObject, OffScreenPos, 0f, gameObject, "CloutShopDialogOpened");
         }
 
         public void UpdateForNoAds() {
@@ -49,7 +49,7 @@ namespace SelmeRel.WordsWithFam {
             ShopScreenNoAdsPurchased.SetActive(WordWithFamSettings.PLAYERSETTINGS_RemoveAds);
         }
 
-        public void CloudShopDialogOpened() {
+        public void CloutShopDialogOpened() {
             DialogButtonList.ForEach(s => s.DialogOpened());
         }
 

@@ -36,8 +36,8 @@ namespace SelmeRel.WordsWithFam
 			STATE_foundExtraWords.StringValue = STATE_foundExtraWords.StringValue + "-" + inWord;
 			SavePlayerData();
 		}
-		private static State _STATE_ExtraWordsFoundFindForBonus;
-		private static State STATE_ExtraWordsFoundForBonus {get { return _STATE_ExtraWordsFoundFindForBonus ?? (_STATE_ExtraWordsFoundFindForBonus = StateManager.GetStateByStringId("ExtraWordsFoundForBonus")); }}
+		private static State _STATE_ExtraWordsFoundForBonus;
+		private static State STATE_ExtraWordsFoundForBonus {get { return _STATE_ExtraWordsFoundForBonus ?? (_STATE_ExtraWordsFoundForBonus = StateManager.GetStateByStringId("ExtraWordsFoundForBonus")); }}
 		public static int PLAYERSAVE_ExtraWordCountFoundForBonus { 
 			get { return STATE_ExtraWordsFoundForBonus.IntValue; } 
 			set { STATE_ExtraWordsFoundForBonus.IntValue = value; SavePlayerData(); }

@@ -269,10 +269,10 @@ namespace Mivevik.Tools.InputController
                 touchWorldPosition.z = thisCamera.transform.position.z;
                 debugPosition = touchWorldPosition;
 
-                Vector2 hitPartOneXY = new Vector2(touchWorldPosition.x, touchWorldPosition.y);
+                Vector2 touchPoint2D = new Vector2(touchWorldPosition.x, touchWorldPosition.y);
 
                 // A zero-direction 2D cast returns every 2D collider under the point.
-                updateInput_2DhitList = Physics2D.RaycastAll(hitPartOneXY, Vector2.zero).ToList();
+                updateInput_2DhitList = Physics2D.RaycastAll(touchPoint2D, Vector2.zero).ToList();
 
                 foreach (RaycastHit2D hit2D in updateInput_2DhitList)
                 {
@@ -553,9 +553,9 @@ namespace Mivevik.Tools.InputController
                 touchWorldPosition.z = thisCamera.transform.position.z;
                 debugPosition = touchWorldPosition;
 
-                Vector2 hitPartOneXY = new Vector2(touchWorldPosition.x, touchWorldPosition.y);
+                Vector2 touchPoint2D = new Vector2(touchWorldPosition.x, touchWorldPosition.y);
 
-                updateInput_2DhitList = Physics2D.RaycastAll(hitPartOneXY, Vector2.zero).ToList();
+                updateInput_2DhitList = Physics2D.RaycastAll(touchPoint2D, Vector2.zero).ToList();
 
                 foreach (RaycastHit2D hit2D in updateInput_2DhitList)
                 {

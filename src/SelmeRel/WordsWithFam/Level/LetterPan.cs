@@ -56,24 +56,24 @@ namespace SelmeRel.WordsWithFam.Level {
 			for (int i = 0; i < wordChars.Length; i++) {
 				// Evenly spaced angles around a unit circle: with 4 letters, steps of 0, π/2, π
 				// and 3π/2, all shifted by RadialOffset radians.
-				float rand = (i * 2f * Mathf.PI) / wordChars.Length;
-				LevelLetterPositions.Add(new Vector3(Mathf.Cos(RadialOffset + rand), Mathf.Sin(RadialOffset + rand), 0f));
+				float angle = (i * 2f * Mathf.PI) / wordChars.Length;
+				LevelLetterPositions.Add(new Vector3(Mathf.Cos(RadialOffset + angle), Mathf.Sin(RadialOffset + angle), 0f));
 			}
 
 			for (int i = 0; i < wordChars.Length; i++) {
 				char aChar = wordChars[i];
 				// Takes from the front of the pool; a word longer than the pool's remaining count
 				// throws when the pool runs out.
-				LetterPanLetter plan = LetterPool[0];
+				LetterPanLetter letter = LetterPool[0];
 				LetterPool.RemoveAt(0);
-				InUseLetterPool.Add(plan);
+				InUseLetterPool.Add(letter);
 
-				plan.transform.localPosition = LevelLetterPositions[i];
-				plan.gameObject.SetActive(true);
+				letter.transform.localPosition = LevelLetterPositions[i];
+				letter.gameObject.SetActive(true);
 
-				plan.AssignChar(aChar);
+				letter.AssignChar(aChar);
 
-				InputController.registerInputListener(plan, plan.myBoxCollider, WordsController.GameCamera, false);
+				InputController.registerInputListener(letter, letter.myBoxCollider, WordsController.GameCamera, false);
 			}
 		}
 

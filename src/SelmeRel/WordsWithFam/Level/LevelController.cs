@@ -540,8 +540,8 @@ namespace SelmeRel.WordsWithFam.Level
 			// The progress mask moves in five equal steps between the zero and five positions. For
 			// example, if zero x is 0 and five x is 10, three words put the mask at 6. A count
 			// above five puts it past the five position.
-			float stuffedForX = localFiveWordsTransform.x - localZeroWordsTransform.x;
-			float divvyedUpX = stuffedForX / 5f;
+			float progressSpanX = localFiveWordsTransform.x - localZeroWordsTransform.x;
+			float divvyedUpX = progressSpanX / 5f;
 			float finalActualX = divvyedUpX * WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus;
 			float localWordsX = localZeroWordsTransform.x + finalActualX;
 			ProgressMask.localPosition = new Vector3 (localWordsX, localZeroWordsTransform.y, localZeroWordsTransform.z);

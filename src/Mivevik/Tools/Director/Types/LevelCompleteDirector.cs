@@ -66,17 +66,17 @@ namespace Mivevik.Tools.Director.Types {
 
             // Uses the saved current world and sub-world, not the finished level's, to find how
             // many stages remain.
-            WorldData worldd = WordWithFamSettings.SETTINGS_WorldData.Find(s => { return s.WorldIdx == WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx; });
-            SubWorldData subworldd = worldd.SubWorldList.Find(s => { return s.SubWorldIdx == WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx; });
+            WorldData currentWorld = WordWithFamSettings.SETTINGS_WorldData.Find(s => { return s.WorldIdx == WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx; });
+            SubWorldData currentSubWorld = currentWorld.SubWorldList.Find(s => { return s.SubWorldIdx == WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx; });
 
-            if (WordWithFamSettings.PLAYERSAVE_CurrentStageIdx >= subworldd.LevelList.Count) {
+            if (WordWithFamSettings.PLAYERSAVE_CurrentStageIdx >= currentSubWorld.LevelList.Count) {
                 //Report the Tapjoy Subworld Progress Event
                 Tapjoy.TrackEvent("Game Progress", "Completed SubWorld " + WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx.ToString() + " - " + WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx.ToString(), 1);
 
                 WordWithFamSettings.PLAYERSAVE_CurrentStageIdx = 0;
                 WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx++;
                 // Past the last sub-world of the world, the sub-world wraps to the first one.
-                if (WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx >= worldd.SubWorldList.Count) {
+                if (WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx >= currentWorld.SubWorldList.Count) {
                     WordWithFamSettings.PLAYERSAVE_CurrentSubWorldIdx = 0;
                     // The world index stops at the last world, and sub-worlds then wrap inside it.
                     if (WordWithFamSettings.PLAYERSAVE_CurrentWorldIdx < WordWithFamSettings.SETTINGS_WorldData.Count - 1) {
