@@ -66,9 +66,8 @@ using System.Collections.Generic;
         /// </summary>
         public static void FlipNegative(ref Rect r)
         {
-            float distance;
-            if (r.width < 0) r.x -= distance = (r.width *= -1);
-            if (r.height < 0) r.y -= distance = (r.height *= -1);
+            if (r.width < 0) r.x -= (r.width *= -1);
+            if (r.height < 0) r.y -= (r.height *= -1);
         }
         
         /// <summary>

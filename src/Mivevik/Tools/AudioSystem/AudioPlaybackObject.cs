@@ -54,7 +54,7 @@ namespace Mivevik.Tools.AudioSystem
 			
 			// Idle entries stay inactive, so their Update never runs until PlayAudio switches them
 			// back on.
-			newAudioContainer.gameObject.SetActive(false);
+			newAudioContainer.SetActive(false);
 			availablePlaybackEntries.Add(newPlaybackEntry);
 		}
 

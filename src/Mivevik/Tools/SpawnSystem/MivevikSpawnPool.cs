@@ -69,7 +69,7 @@ namespace Mivevik.Tools.SpawnSystem
 			    for ( int i = 0; i < thisEntry.generationCount; i++ )
                 {
                     // Instantiate the entry we've been told to create
-                    newEntry = (GameObject)GameObject.Instantiate(thisPrefab, genPosition, Quaternion.identity);
+                    newEntry = GameObject.Instantiate(thisPrefab, genPosition, Quaternion.identity);
 
                     // Deactivate the entry we just instantiated.
                     newEntry.SetActive(false);
@@ -117,7 +117,7 @@ namespace Mivevik.Tools.SpawnSystem
 			    for ( int genIdx = 0; genIdx < thisEntry.generationCount; genIdx ++ )
                 {
                     // Instantiate the entry we've been told to create
-                    newEntry = (GameObject)GameObject.Instantiate(thisPrefab, genPosition, Quaternion.identity);
+                    newEntry = GameObject.Instantiate(thisPrefab, genPosition, Quaternion.identity);
 
                     // Deactivate the entry we just instantiated.
                     newEntry.SetActive(false);
@@ -369,7 +369,7 @@ namespace Mivevik.Tools.SpawnSystem
 				
 				// A new instance is added to the available list and then immediately moved to
 				// in-use below, so both branches end up the same.
-				newObj = GameObject.Instantiate ( thisEntry.myPrefab, genPosition, genRotation ) as GameObject;
+				newObj = GameObject.Instantiate ( thisEntry.myPrefab, genPosition, genRotation );
 				
 				// Add our new entry to our pool
 				addObjectToEntry( thisEntry, newObj );

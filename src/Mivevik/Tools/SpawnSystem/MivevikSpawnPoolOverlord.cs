@@ -77,21 +77,21 @@ namespace Mivevik.Tools.SpawnSystem
         public void preGenerateSpawnPools()
         {
             // Find all spawn pools
-            Component []foundPools = GetComponentsInChildren<MivevikSpawnPool>();
+            MivevikSpawnPool[] foundPools = GetComponentsInChildren<MivevikSpawnPool>();
     
             // Remove old entries
             for(int i=0;i<foundPools.Length;i++)
             {
                 // keepSpawnPoolObject is passed but removeSpawnPool does not read it; only the
                 // generated entries are cleared.
-                removeSpawnPool(foundPools[i] as MivevikSpawnPool, true);
+                removeSpawnPool(foundPools[i], true);
             }
             masterPoolList.Clear();
     
             // And now generate each one
             for(int i=0;i<foundPools.Length;i++)
             {
-                addSpawnPoolForEditor(foundPools[i] as MivevikSpawnPool);
+                addSpawnPoolForEditor(foundPools[i]);
             }
         }
 
@@ -108,7 +108,7 @@ namespace Mivevik.Tools.SpawnSystem
             }
             
             // Get all pool objects from this transform, since Pool Overlord is the parent
-            Component []spawnComponents = transform.GetComponentsInChildren<MivevikSpawnPool>();
+            MivevikSpawnPool[] spawnComponents = transform.GetComponentsInChildren<MivevikSpawnPool>();
             
             
             // Zero pools is only logged; the completed flag is still set below.
@@ -119,7 +119,7 @@ namespace Mivevik.Tools.SpawnSystem
             
             for (int i = 0; i < spawnComponents.Length; i++)
             {
-                yield return StartCoroutine(addSpawnPool(spawnComponents[i] as MivevikSpawnPool));
+                yield return StartCoroutine(addSpawnPool(spawnComponents[i]));
             }
 
             // Set only after the loop, so a coroutine stopped partway leaves this false and a

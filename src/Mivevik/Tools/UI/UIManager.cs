@@ -65,7 +65,7 @@ namespace Mivevik.Tools.UI {
 					// loaded from Resources.
 					GameObject existingSingleton = GameObject.Find("_GameUI");
 					if (existingSingleton == null) {
-                        UIManager.singleton = ((GameObject)GameObject.Instantiate(Resources.Load("_GameUI") as GameObject)).GetComponent<UIManager>();
+                        UIManager.singleton = GameObject.Instantiate(Resources.Load("_GameUI") as GameObject).GetComponent<UIManager>();
 					} else {
 						UIManager.singleton = existingSingleton.GetComponent<UIManager>();
 					}

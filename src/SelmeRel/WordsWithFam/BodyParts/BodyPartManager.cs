@@ -265,14 +265,14 @@ namespace SelmeRel.WordsWithFam.BodyParts
             // changed later, the new piece keeps whatever layer it had, until one of these layout
             // methods runs again.
             SpriteRenderer curBrow = Brows[BodyPartIndexes[BodyParts.Brow]].GetComponent<SpriteRenderer>();
-            curBrow.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
-            curBrow.GetComponent<SpriteRenderer>().sortingOrder = -8;
+            curBrow.sortingLayerName = "Background";
+            curBrow.sortingOrder = -8;
             SpriteRenderer curHair = Hair[BodyPartIndexes[BodyParts.Hair]].GetComponent<SpriteRenderer>();
-            curHair.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
-            curHair.GetComponent<SpriteRenderer>().sortingOrder = -8;
+            curHair.sortingLayerName = "Background";
+            curHair.sortingOrder = -8;
             SpriteRenderer curNose = Noses[BodyPartIndexes[BodyParts.Nose]].GetComponent<SpriteRenderer>();
-            curNose.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
-            curNose.GetComponent<SpriteRenderer>().sortingOrder = -8;
+            curNose.sortingLayerName = "Background";
+            curNose.sortingOrder = -8;
             SpriteRenderer curMouth = Mouths[BodyPartIndexes[BodyParts.Mouth]].GetComponent<SpriteRenderer>();
             curMouth.sortingLayerName = "Background";
             curMouth.sortingOrder = -8;
@@ -299,14 +299,14 @@ namespace SelmeRel.WordsWithFam.BodyParts
 
             EyeContainer.transform.localPosition = new Vector3(0, -.8f, 0);
             SpriteRenderer curBrow = Brows[BodyPartIndexes[BodyParts.Brow]].GetComponent<SpriteRenderer>();
-            curBrow.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
-            curBrow.GetComponent<SpriteRenderer>().sortingOrder = -8;
+            curBrow.sortingLayerName = "Background";
+            curBrow.sortingOrder = -8;
             SpriteRenderer curHair = Hair[BodyPartIndexes[BodyParts.Hair]].GetComponent<SpriteRenderer>();
-            curHair.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
-            curHair.GetComponent<SpriteRenderer>().sortingOrder = -8;
+            curHair.sortingLayerName = "Background";
+            curHair.sortingOrder = -8;
             SpriteRenderer curNose = Noses[BodyPartIndexes[BodyParts.Nose]].GetComponent<SpriteRenderer>();
-            curNose.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
-            curNose.GetComponent<SpriteRenderer>().sortingOrder = -8;
+            curNose.sortingLayerName = "Background";
+            curNose.sortingOrder = -8;
             SpriteRenderer curMouth = Mouths[BodyPartIndexes[BodyParts.Mouth]].GetComponent<SpriteRenderer>();
             curMouth.sortingLayerName = "Background";
             curMouth.sortingOrder = -8;
@@ -349,7 +349,7 @@ namespace SelmeRel.WordsWithFam.BodyParts
             curHair.sortingOrder = 9;
             SpriteRenderer curNose = Noses[BodyPartIndexes[BodyParts.Nose]].GetComponent<SpriteRenderer>();
             curNose.sortingLayerName = "UI";
-            curNose.GetComponent<SpriteRenderer>().sortingOrder = 9;
+            curNose.sortingOrder = 9;
             SpriteRenderer curMouth = Mouths[BodyPartIndexes[BodyParts.Mouth]].GetComponent<SpriteRenderer>();
             curMouth.sortingLayerName = "UI";
             curMouth.sortingOrder = 9;

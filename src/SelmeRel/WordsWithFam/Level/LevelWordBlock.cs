@@ -55,9 +55,7 @@ namespace SelmeRel.WordsWithFam.Level
             Letters = new LevelWordBlockLetter[characters.Length];
             LetterCount = characters.Length;
 
-            // Computed but not used below; tiles start at x = 0 and extend rightwards, so the word
-            // is left-aligned on this block.
-            float totalWordWidth = WordWithFamSettings.ADMINSETTING_Level_WordblockLetterWidth * LetterCount;
+            // Tiles start at x = 0 and extend rightwards, so the word is left-aligned on this block.
 
             for (int i = 0; i < LetterCount; i++)
             {

@@ -126,8 +126,6 @@ namespace SelmeRel.WordsWithFam.LevelSelector
             });
 
             char[] chars = inWord.ToCharArray();
-            // Not used below.
-            float scaleWeighting = (float)chars.Length / (float)359;
 
             LevelLetterPositions.Clear();
 
