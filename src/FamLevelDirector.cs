@@ -124,7 +124,7 @@ public class FamLevelDirector : GameDirector {
                 LevelController.singleton.ConstructedWordIsExtraWord();
 
                 // The extra-word bonus counter stops at 5.
-                if (WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus < 5)
+                if (WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus < WordWithFamSettings.ADMINSETTING_ExtraWordsToUnlockBonus)
                     WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus += 1;
             } else
                 LevelController.singleton.ConstructedWordNotSuccess();

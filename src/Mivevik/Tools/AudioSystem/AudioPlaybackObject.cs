@@ -44,7 +44,7 @@ namespace Mivevik.Tools.AudioSystem
 			
 			// Every source routes to the first mixer group matching "Sound Effects"; if the mixer
 			// has no such group this indexing throws.
-			AudioMixerGroup[] foundGroups = AudioSystem.mainAudioMixer.FindMatchingGroups("Sound Effects");
+			AudioMixerGroup[] foundGroups = AudioSystem.mainAudioMixer.FindMatchingGroups(MivevikToolSettings.AUDIOMIXER_SFXGROUP);
 			newAudioSource.outputAudioMixerGroup = foundGroups[0]; 
 			newAudioSource.playOnAwake = false;
 			

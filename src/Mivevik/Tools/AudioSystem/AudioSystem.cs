@@ -23,7 +23,7 @@ namespace Mivevik.Tools.AudioSystem
 			get { 
 				if ( _mainAudioMixer == null )
 				{
-					_mainAudioMixer = Resources.Load("MasterAudioMixer") as AudioMixer;
+					_mainAudioMixer = Resources.Load(MivevikToolSettings.AUDIOMIXER_RESOURCE_NAME) as AudioMixer;
 				}
 				return ( _mainAudioMixer ); 
 				

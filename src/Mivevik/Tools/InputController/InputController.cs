@@ -77,7 +77,7 @@ namespace Mivevik.Tools.InputController
 
             // These per-camera tables are keyed by camera, so building them before the depth sort
             // below gives the same result.
-            sourceInputCameras.ForEach(s => { mouseButtonDown.Add(s, new bool[2]); });
+            sourceInputCameras.ForEach(s => { mouseButtonDown.Add(s, new bool[INPUT_MAX_BUTTONS]); });
             sourceInputCameras.ForEach(s => { lastCamWorldTouchPositionDict.Add(s, Vector3.zero); });
             sourceInputCameras.ForEach(cam => {
                 touchesDownForCam.Add(cam, new Dictionary<int, bool>());

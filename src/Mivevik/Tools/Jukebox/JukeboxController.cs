@@ -17,7 +17,7 @@ public class JukeboxController {
 			// Loaded lazily on first access and cached, so the Resources lookup runs once unless
 			// the asset is missing, in which case it is retried on each access.
 			if (_mainAudioMixer == null) {
-				_mainAudioMixer = Resources.Load ("MasterAudioMixer") as AudioMixer;
+				_mainAudioMixer = Resources.Load (MivevikToolSettings.AUDIOMIXER_RESOURCE_NAME) as AudioMixer;
 			}
 			return _mainAudioMixer; 
 		}

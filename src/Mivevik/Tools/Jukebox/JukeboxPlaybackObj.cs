@@ -60,7 +60,7 @@ public class JukeboxPlaybackObj : MonoBehaviour {
 			AudioSource audioObj = gObj.AddComponent<AudioSource>();
 			o.AssignSourceObject(audioObj);
 			// Expects the mixer to contain a group matching "Music" and uses the first match.
-			audioObj.outputAudioMixerGroup = JukeboxController.mainAudioMixer.FindMatchingGroups("Music")[0];
+			audioObj.outputAudioMixerGroup = JukeboxController.mainAudioMixer.FindMatchingGroups(MivevikToolSettings.AUDIOMIXER_MUSICGROUP)[0];
 			sourceObjList.Add (o);
 		}
 		return o;

@@ -35,7 +35,7 @@ public class JukeboxPlaybackSource {
 	}
 	public void AssignSourceObject (AudioSource inSource) {
 		sourceObj = inSource;
-		sourceObj.outputAudioMixerGroup = JukeboxController.mainAudioMixer.FindMatchingGroups("Music")[0];
+		sourceObj.outputAudioMixerGroup = JukeboxController.mainAudioMixer.FindMatchingGroups(MivevikToolSettings.AUDIOMIXER_MUSICGROUP)[0];
 	}
 	public void FadeInTrack (JukeboxTrack inTrack, float inFadeSpeed, bool loopTrack) {
 		fadeInSpeed = inFadeSpeed;

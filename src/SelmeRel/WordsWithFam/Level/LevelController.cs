@@ -119,7 +119,7 @@ namespace SelmeRel.WordsWithFam.Level
 		void FixedUpdate(){
 			// With five or more bonus words, the extra-words button pulses between scale 1 and
 			// 1.25 at 1.25 units per second. Below five, it stays at rest size.
-			if (WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus >= 5) {
+			if (WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus >= WordWithFamSettings.ADMINSETTING_ExtraWordsToUnlockBonus) {
 
 				if (isScalingExtraWordsUp) {
 					XtraWordsObject.transform.localScale = Vector3.MoveTowards (XtraWordsObject.transform.localScale, 
@@ -291,7 +291,7 @@ namespace SelmeRel.WordsWithFam.Level
 
 			// The word count comes from ValidWords, not from WordBlockList, so empty entries
 			// skipped above still count toward the spacing here.
-			if (wordCount <= 4) {
+			if (wordCount <= WordWithFamSettings.ADMINSETTING_Level_WordsPerColumn) {
 				tallestColumnCount = WordBlockList.Count;
 				WordBlockList.ForEach (s => {
 					float verticalSpan = WordWithFamSettings.ADMINSETTING_Level_WordblockLetterHeight * wordCount;
@@ -541,13 +541,13 @@ namespace SelmeRel.WordsWithFam.Level
 			// example, if zero x is 0 and five x is 10, three words put the mask at 6. A count
 			// above five puts it past the five position.
 			float progressSpanX = localFiveWordsTransform.x - localZeroWordsTransform.x;
-			float divvyedUpX = progressSpanX / 5f;
+			float divvyedUpX = progressSpanX / WordWithFamSettings.ADMINSETTING_ExtraWordsToUnlockBonus;
 			float finalActualX = divvyedUpX * WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus;
 			float localWordsX = localZeroWordsTransform.x + finalActualX;
 			ProgressMask.localPosition = new Vector3 (localWordsX, localZeroWordsTransform.y, localZeroWordsTransform.z);
 			// Tokens can only be collected once five bonus words have been found. Collecting them
 			// resets the count to zero.
-			CollectTokensButton.SetActive ((WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus >= 5));
+			CollectTokensButton.SetActive ((WordWithFamSettings.PLAYERSAVE_ExtraWordCountFoundForBonus >= WordWithFamSettings.ADMINSETTING_ExtraWordsToUnlockBonus));
 
 			// show container
 			ExtraWordsContainer.SetActive (true);
